@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+[ExecuteInEditMode()]
+public class SceneViewFX : MonoBehaviour {}

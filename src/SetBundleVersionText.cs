@@ -1,0 +1,8 @@
+using UnityEngine;
+using TMPro;
+
+[ExecuteInEditMode]
+public class SetBundleVersionText : MonoBehaviour
+{
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIHubWonGameInfo : UIHubInfo {
+	public GameObject[] ObjectsToShowAfterText;
+
+	private void MarkCompleted() {
+		foreach (var gameObject in ObjectsToShowAfterText) {
+			gameObject.SetActive(true);
+		}
+	}
+}

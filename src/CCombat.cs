@@ -48,7 +48,7 @@ public class CCombat
         for (int i = 0; i < otherStats.Count; ++i)
         {
             CStat s = StatElement.GetStat(otherStats[i].GetType());
-            if (s == null && otherStats[i].Proto.Operator == eStatOperator.Add)
+            if (s == null && otherStats[i].Proto.Operator == eStatApplyOperator.Add)
             {
                 CStat n = otherStats[i].Proto.Create(null);
                 StatElement.Stats.Add(n);

@@ -15,10 +15,10 @@ public class CCurrency {
     }
 
     [XmlAttribute("type")]
-    public eCurrencyType CurrencyType { get; protected set; }
+    public eCurrencyType CurrencyType { get; set; }
 
     [XmlText]
-    public uint Amount { get; protected set; }
+    public uint Amount { get; set; }
 
     public bool Equals(CCurrency other) {
         if (other == null) {

@@ -119,7 +119,7 @@ public class SelectableSocket : Selectable
                 if (!mSellUpgradeReticleObject.activeSelf)
                 {
                     mSellUpgradeReticleObject.SetActive(true);
-                    mSellUpgradeReticleComponent.Setup(mTowerSocket.Tower as CUnit);
+                    mSellUpgradeReticleComponent.Setup(mTowerSocket.Tower as CUnit, false);
                 }
             }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Proto;
 
 
 public class SelectableUnit : Selectable

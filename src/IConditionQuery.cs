@@ -1,0 +1,5 @@
+public interface IConditionQuery
+{
+    bool AllEnemiesDefeated();
+    int GetTeamID();
+}

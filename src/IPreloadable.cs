@@ -1,0 +1,4 @@
+public interface IPreloadable
+{
+    void Preload();
+}

@@ -1,0 +1,6 @@
+public enum eAbilityState
+{
+    Idle = 0,
+    Casting,
+    Executing
+}

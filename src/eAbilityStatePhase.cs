@@ -1,0 +1,6 @@
+public enum eAbilityStatePhase
+{
+    Begin,
+    Loop,
+    End
+}

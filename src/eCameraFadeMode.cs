@@ -1,0 +1,7 @@
+public enum eCameraFadeMode
+{
+    In,
+    Out,
+    InOut,
+    OutIn
+}

@@ -1,0 +1,5 @@
+public enum eConditionCompareType
+{
+    Equal,
+    NotEqual
+}

@@ -1,0 +1,5 @@
+public enum eEntityMoveType
+{
+    Land,
+    Air
+}

@@ -1,0 +1,11 @@
+public enum eEntityType
+{
+    Unit,
+    Creep,
+    Tower,
+    Projectile,
+    Player,
+    Small,
+    Ambient,
+    Hazard
+}

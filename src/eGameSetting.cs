@@ -1,0 +1,6 @@
+public enum eGameSetting
+{
+    NoDamage,
+    DebugFillWithTowers,
+    AutoStartWaves
+}

@@ -1,0 +1,7 @@
+public enum eHackStage
+{
+    Pursuing = 0,
+    Hacking,
+    Leaving,
+    Returning
+}

@@ -1,0 +1,5 @@
+public enum eHazardTargetType
+{
+    Sockets,
+    Creeps
+}

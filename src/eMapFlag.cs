@@ -1,0 +1,5 @@
+public enum eMapFlag
+{
+    NightMap,
+    WinGame
+}

@@ -1,0 +1,5 @@
+public enum eMapMode
+{
+    Default,
+    Endless
+}

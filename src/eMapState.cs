@@ -1,0 +1,9 @@
+public enum eMapState
+{
+    None = 0,
+    Idle,
+    Running,
+    Paused,
+    Won,
+    Lost
+}

@@ -1,0 +1,7 @@
+public enum eMedal
+{
+    None,
+    Bronze,
+    Silver,
+    Gold
+}

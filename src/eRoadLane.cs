@@ -1,0 +1,6 @@
+public enum eRoadLane
+{
+    Left,
+    Center,
+    Right
+}

@@ -1,0 +1,5 @@
+public enum eStatApplyOperator
+{
+    Add,
+    Multiply
+}

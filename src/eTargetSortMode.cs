@@ -1,0 +1,7 @@
+public enum eTargetSortMode
+{
+    Nearest,
+    Farthest,
+    ClosestToGoal,
+    GlobalClosestToGoal
+}

@@ -1,0 +1,5 @@
+public enum eTeamID
+{
+    Player_01,
+    Enemy_01
+}

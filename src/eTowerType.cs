@@ -1,0 +1,5 @@
+public enum eTowerType
+{
+    Ground,
+    AntiAir
+}

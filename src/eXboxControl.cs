@@ -1,0 +1,5 @@
+public enum eXboxControl
+{
+    A,
+    X
+}

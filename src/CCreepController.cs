@@ -97,7 +97,7 @@ public class CCreepController : CEntityController
             return;
         }
 
-        if (mReachedGoal || ControlTarget.IsAttached)
+        if (mReachedGoal || ControlTarget.IsAttached || ControlTarget.IsStunned())
         {
             return;
         }

@@ -323,7 +323,7 @@ public class CEntity : ISimTargetable, ISimTargeter, ICombatParticipant, ICondit
 
     public void Throw(Vector3 impulse, bool throwAirborne)
     {
-        if (GetMoveType() == eEntityMoveType.Air && !throwAirborne)
+        if (Dead || (GetMoveType() == eEntityMoveType.Air && !throwAirborne))
         {
             return;
         }

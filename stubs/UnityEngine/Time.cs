@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             t = ft = unscaledT = 0; dt = 0; inFixed = false;
-            fixedDeltaTime = 1 / 60f; unscaledDeltaTime = 0; timeScale = 1; frameCount = 0;
+            fixedDeltaTime = 1 / 60f; unscaledDeltaTime = 0; timeScale = 1;
         }
     }
 }

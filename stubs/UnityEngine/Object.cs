@@ -23,7 +23,6 @@ namespace UnityEngine
             set { if (this is Component c) c.go.name = value; else m_Name = value; }
         }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
 
         static bool Dead(Object o) => (object)o == null || o.destroyed;
         public static bool operator ==(Object a, Object b) { bool da = Dead(a), db = Dead(b); return da || db ? da && db : ReferenceEquals(a, b); }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
         public Vector3 origin { get => o; set => o = value; }
         public Vector3 direction { get => d; set => d = value.normalized; }
-        public Vector3 GetPoint(float distance) => o + d * distance;
     }
 
     public struct RaycastHit
@@ -22,7 +21,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public struct LayerMask
@@ -32,8 +30,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m;
         public static implicit operator LayerMask(int v) => new LayerMask { m = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(Player.layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Player.layers[layer] ?? "" : "";
-        public static int GetMask(params string[] names) { int r = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) r |= 1 << l; } return r; }
     }
 
     public class Collider : Component
@@ -149,7 +145,6 @@ namespace UnityEngine
         [SerializeField] float m_Mass = 1;
         [SerializeField] bool m_UseGravity = true;
         [SerializeField] bool m_IsKinematic;
-        public float mass { get => m_Mass; set => m_Mass = value; }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public Vector3 velocity { get; set; }

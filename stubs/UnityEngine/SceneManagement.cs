@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData d) { this.d = d; }
         public string name => d?.name ?? "";
         public bool isLoaded => d != null && d.loaded;
-        public bool IsValid() => d != null;
     }
 
     public class SceneManager

@@ -8,11 +8,9 @@ namespace UnityEngine
         internal static bool inFixed;
 
         public static float time => (float)(inFixed ? ft : t);
-        public static float fixedTime => (float)ft;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float fixedDeltaTime { get; set; } = 1 / 60f;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime => (float)unscaledT;
         public static float realtimeSinceStartup => (float)unscaledT;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }

@@ -1,4 +1,5 @@
-// Stand-in for InControl: one input device whose buttons the host presses with InputDevice.SetPressed; sticks read 0.
+// Stand-in for InControl: one input device (the host's gamepad) whose buttons the host presses with InputDevice.SetPressed
+// and whose sticks it holds with InputDevice.SetStick.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,9 +35,14 @@ namespace InControl
             get { return Time.frameCount == mFrame && !mState && mPrev; }
         }
 
+        public virtual float Value
+        {
+            get { return IsPressed ? 1 : 0; }
+        }
+
         public static implicit operator float(OneAxisInputControl instance)
         {
-            return instance.IsPressed ? 1 : 0;
+            return instance.Value;
         }
     }
 
@@ -44,12 +50,20 @@ namespace InControl
     {
     }
 
+    // A stick's axis: holds the value the host sets.
+    class AxisControl : InputControl
+    {
+        public float value;
+
+        public override float Value
+        {
+            get { return value; }
+        }
+    }
+
     public class TwoAxisInputControl
     {
-        public Vector2 Vector
-        {
-            get { return default(Vector2); }
-        }
+        public Vector2 Vector { get; internal set; }
     }
 
     public class InputDevice
@@ -104,7 +118,7 @@ namespace InControl
         public InputControl LeftBumper { get { return mControls[InputControlType.LeftBumper]; } }
         public InputControl RightBumper { get { return mControls[InputControlType.RightBumper]; } }
         public InputControl AnyButton { get; }
-        public InputControl LeftStickX { get; } = new InputControl();
+        public InputControl LeftStickX { get; } = new AxisControl();
         public TwoAxisInputControl RightStick { get; } = new TwoAxisInputControl();
 
         public InputControl GetControl(InputControlType controlType)
@@ -116,6 +130,18 @@ namespace InControl
         {
             mControls[control].Set(pressed);
         }
+
+        public void SetStick(bool left, Vector2 value)
+        {
+            if (left)
+            {
+                ((AxisControl)LeftStickX).value = value.x;
+            }
+            else
+            {
+                RightStick.Vector = value;
+            }
+        }
     }
 
     public static class InputManager
@@ -123,9 +149,10 @@ namespace InControl
         public static InputDevice ActiveDevice { get; } = new InputDevice();
         public static bool InvertYAxis { get; set; }
 
+        // the host's gamepad
         public static int NumAttachedJoysticks
         {
-            get { return 0; }
+            get { return 1; }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
         public static string streamingAssetsPath => "jar:file://" + dataPath + "!/assets";
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-        public static void Quit() => Debug.Log("Application.Quit");
+        public static void Quit() { Debug.Log("Application.Quit"); Player.QuitRequested = true; }
     }
 
     public class WWW : IDisposable
@@ -67,11 +67,14 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Escape = 27, S = 115, W = 119, Y = 121, LeftAlt = 308 }
 
+    // The host's keyboard: a key set down or up takes effect at the next frame; GetKeyDown/GetKeyUp hold during exactly that frame.
     public class Input
     {
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
+        static readonly System.Collections.Generic.Dictionary<KeyCode, (bool prev, bool down, int frame)> keys = new System.Collections.Generic.Dictionary<KeyCode, (bool, bool, int)>();
+        public static void SetKey(KeyCode key, bool down) => keys[key] = (GetKey(key), down, Time.frameCount + 1);
+        public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out var k) && (Time.frameCount >= k.frame ? k.down : k.prev);
+        public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out var k) && Time.frameCount == k.frame && k.down && !k.prev;
+        public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out var k) && Time.frameCount == k.frame && !k.down && k.prev;
         public static float GetAxisRaw(string axisName) => 0;
     }
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -23,11 +24,16 @@ namespace UnityEngine
 
         static Player() { layers[0] = "Default"; }
 
+        internal static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+
         public static string DataPath { get; set; } = "";
         public static string PersistentDataPath { get; set; } = "";
         public static void AddLayer(int index, string name) => layers[index] = name;
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
         public static void RegisterPrefab(string path, Func<GameObject> build) => prefabs[path] = build;
+        // As Unity's Script Execution Order setting: Update, FixedUpdate and LateUpdate run by order (default 0), then creation.
+        public static void SetExecutionOrder(Type type, int order) => executionOrder[type] = order;
+        public static bool QuitRequested { get; internal set; }
 
         public static GameObject BuildAsset(Func<GameObject> build)
         {
@@ -79,6 +85,7 @@ namespace UnityEngine
             foreach (var g in objects.ToArray()) if (g.transform.par == null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingStart.Clear(); destroyQueue.Clear(); assets.Clear();
             defer = assetDepth = 0;
+            QuitRequested = false;
             SceneManager.Clear();
             Physics.Clear();
             Time.Clear();
@@ -139,7 +146,7 @@ namespace UnityEngine
 
         static void Call(Func<Msgs, MethodInfo> sel)
         {
-            foreach (var mb in behaviours.ToArray())
+            foreach (var mb in behaviours.OrderBy(b => executionOrder.TryGetValue(b.GetType(), out int o) ? o : 0).ToArray())
                 if (!mb.destroyed && mb.onEnabled && mb.started) { var m = sel(MsgsOf(mb.GetType())); if (m != null) Invoke(mb, m, null); }
         }
 

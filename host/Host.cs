@@ -47,6 +47,8 @@ public static class Host
             {
                 case "look": Look(arg); break;
                 case "press": Press(arg); break;
+                case "key": Key(arg); break;
+                case "stick": Stick(arg); break;
                 case "wait":
                     float seconds;
                     if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -62,6 +64,10 @@ public static class Host
                 case "quit": return;
                 default: Console.WriteLine("unknown command: " + line); break;
             }
+            if (Player.QuitRequested)
+            {
+                return;
+            }
         }
     }
 
@@ -76,6 +82,7 @@ public static class Host
         Player.AddLayer(8, "Road");
         Player.AddLayer(9, "Unit");
         Player.AddLayer(10, "Selectable");
+        Player.SetExecutionOrder(typeof(GameHook), 100);
         string streamingAssets = FindStreamingAssets();
         Player.DataPath = PackApp(streamingAssets);
         Directory.CreateDirectory(persistentDataPath);
@@ -110,7 +117,7 @@ public static class Host
 
     public static void Run(float seconds)
     {
-        for (int i = (int)Math.Round(seconds * 60); i > 0; i--)
+        for (int i = (int)Math.Round(seconds * 60); i > 0 && !Player.QuitRequested; i--)
         {
             Player.Frame(1 / 60f);
         }
@@ -130,20 +137,60 @@ public static class Host
         Player.Frame(1 / 60f);
     }
 
-    // Turns the look pivot (what mouse look or the head turns) to the object, then lets the view settle.
+    // A key (Escape, Y, LeftAlt, W, S) down for a frame, then up.
+    public static void Key(string name)
+    {
+        KeyCode key;
+        if (!Enum.TryParse(name, out key) || key == KeyCode.None)
+        {
+            Console.WriteLine("no key " + name + " (Escape Y LeftAlt W S)");
+            return;
+        }
+        Input.SetKey(key, true);
+        Player.Frame(1 / 60f);
+        Input.SetKey(key, false);
+        Player.Frame(1 / 60f);
+    }
+
+    // A stick held at x, y until set again.
+    public static void Stick(string args)
+    {
+        string[] a = args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        float x = 0, y = 0;
+        if (a.Length != 3 || a[0] != "left" && a[0] != "right" || !float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            || !float.TryParse(a[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+        {
+            Console.WriteLine("stick <left|right> <x> <y>");
+            return;
+        }
+        InputManager.ActiveDevice.SetStick(a[0] == "left", new Vector2(x, y));
+    }
+
+    // Turns the look pivot (what mouse look or the head turns) to the object, or to the n-th active object of a name
+    // ("Tower button(Clone) 2"), and holds it there until the view and the gaze have settled on it.
     public static bool Look(string objectName)
     {
-        Transform target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == objectName);
+        Transform[] shown = Object.FindObjectsOfType<Transform>();
+        Transform target = shown.FirstOrDefault(t => t.name == objectName);
+        int space = objectName.LastIndexOf(' '), n;
+        if (target == null && space > 0 && int.TryParse(objectName.Substring(space + 1), out n) && n > 0)
+        {
+            target = shown.Where(t => t.name == objectName.Substring(0, space)).Skip(n - 1).FirstOrDefault();
+        }
         if (target == null)
         {
             Console.WriteLine("no active object named " + objectName);
             return false;
         }
-        Collider collider = target.GetComponentInChildren<Collider>();
-        Vector3 point = collider != null ? collider.bounds.center : target.position;
+        Selectable wanted = target.GetComponentInChildren<Selectable>();
         Transform look = CameraManager.Instance.GetCameraTransform(eCameraType.Primary);
-        look.parent.rotation = Quaternion.LookRotation(point - look.position);
-        Run(0.1f);
+        for (int frame = 0; target != null && frame < 60 && (frame < 6 || wanted != null && CPlayerController.CurrentSelectable != wanted); frame++)
+        {
+            Collider collider = target.GetComponentInChildren<Collider>();
+            Vector3 point = collider != null ? collider.bounds.center : target.position;
+            look.parent.rotation = Quaternion.LookRotation(point - look.position);
+            Player.Frame(1 / 60f);
+        }
         return true;
     }
 
@@ -414,7 +461,7 @@ public static class Host
             select.EndlessButtonSelectable = Pick<Selectable>(map + " Endless", select.EndlessRootObject.transform, new Vector3(0, -1.5f, 0), "ToggleEndless");
             select.EndlessEnabledVisualObject = Text(map + " endless", select.EndlessButtonSelectable.transform, Zero, "Endless").gameObject;
             select.MedalRenderer = Mesh("Medal", item.transform, new Vector3(0.8f, 0, 0));
-            select.MedalObject = select.MedalRenderer.gameObject;
+            select.MedalObject = Inactive(select.MedalRenderer.gameObject);
             select.GlobeObject = Make("Globe", item.transform, Zero);
             select.MapPreviewAnchor = Make("Preview", item.transform, Zero).transform;
         }
@@ -447,58 +494,64 @@ public static class Host
         return panel;
     }
 
-    // A map: a road along +Z from the spawners (z 40) to the goals (z -10), six sockets beside it (the last one
-    // frozen), the HUD between the player (z -14) and the road.
+    // A map: a road along +Z from the spawners (z 25, within the 40 m that the player's gaze reaches in a map) to the
+    // goals (z -10), six sockets beside it (the last one frozen), the HUD between the player (z -14) and the road, above
+    // the view down the road.
     static void BuildMap()
     {
         UIHUDController hud = Add<UIHUDController>(Make("HUD", null, Zero));
         hud.TowerButtonPrefab = Asset("Tower button", TowerButton);
         hud.TowerButtonSpacing = 1.5f;
         hud.TowerButtonCenterAnchor = Make("Tower buttons", hud.transform, new Vector3(0, -0.4f, -9)).transform;
-        hud.MapNameText = Text("Map name", hud.transform, new Vector3(0, 4.4f, -6));
-        hud.VRPowerHelpText = Text("VR power", hud.transform, new Vector3(3, 3.1f, -6));
+        hud.MapNameText = Text("Map name", hud.transform, new Vector3(0, 6.2f, -6));
+        hud.VRPowerHelpText = Text("VR power", hud.transform, new Vector3(3, 4.9f, -6));
         GameObject resume = Inactive(Make("Continue", hud.transform, new Vector3(0, 1, -8)));
         Pick<Selectable>("Select", resume.transform, Zero, "Continue");
         Text("Continue label", resume.transform, new Vector3(0, 0, -0.1f), "Continue");
         hud.IntroContinueButton = resume;
 
-        string[] commands = { "StartMap", "Pause", "Resume", "FastForward", "QuitMap", "Replay", "NextMap", "ActivateVRPower" };
-        string[] labels = { "Start", "Pause", "Resume", "Fast forward", "Quit", "Replay", "Next map", "VR power" };
+        string[] commands = { "StartMap", "Pause", "Resume", "FastForward", "QuitMap", "Replay", "NextMap" };
+        string[] labels = { "Start", "Pause", "Resume", "Fast forward", "Quit", "Replay", "Next map" };
         eMapState[][] states =
         {
             new[] { eMapState.None }, new[] { eMapState.Running }, new[] { eMapState.Paused }, new[] { eMapState.Running },
             new[] { eMapState.Paused, eMapState.Won, eMapState.Lost }, new[] { eMapState.Paused, eMapState.Won, eMapState.Lost },
-            new[] { eMapState.Won }, new[] { eMapState.Running }
+            new[] { eMapState.Won }
         };
         for (int i = 0; i < commands.Length; i++)
         {
-            Button(commands[i], hud.transform, new Vector3(1.5f * i - 5.25f, 2.8f, -6), labels[i], states[i]);
+            Button(commands[i], hud.transform, new Vector3(1.5f * i - 4.5f, 4.6f, -6), labels[i], states[i]);
         }
         hud.MapIntroHideObjects = new[] { hud.TowerButtonCenterAnchor.gameObject, hud.transform.Find("StartMap").gameObject };
 
-        TextMeshPro credits = Text("Credits", hud.transform, new Vector3(-3, 3.6f, -6));
+        TextMeshPro credits = Text("Credits", hud.transform, new Vector3(-3, 5.4f, -6));
         UICurrencyDisplay currency = Add<UICurrencyDisplay>(credits.gameObject);
         currency.CurrencyText = credits;
         currency.CurrencyType = eCurrencyType.Credits;
-        TextMeshPro health = Text("Health", hud.transform, new Vector3(-1.5f, 3.6f, -6));
+        TextMeshPro health = Text("Health", hud.transform, new Vector3(-1.5f, 5.4f, -6));
         Add<UIHealthDisplay>(health.gameObject).Text = health;
-        UITimeDisplay time = Add<UITimeDisplay>(Make("Time", hud.transform, new Vector3(3, 3.6f, -6)));
+        UITimeDisplay time = Add<UITimeDisplay>(Make("Time", hud.transform, new Vector3(3, 5.4f, -6)));
         time.TextMinutes = Text("Minutes", time.transform, Zero);
         time.TextSeconds = Text("Seconds", time.transform, Vector3.right * 0.5f);
-        UIEnergyDisplay energy = Add<UIEnergyDisplay>(Make("Energy", hud.transform, new Vector3(1.5f, 3.6f, -6)));
+        UIEnergyDisplay energy = Add<UIEnergyDisplay>(Make("Energy", hud.transform, new Vector3(1.5f, 5.4f, -6)));
         energy.BarScaleRoot = Make("Energy bar", energy.transform, Zero).transform;
         energy.EnergyIconSpriteRenderer = Add<SpriteRenderer>(Make("Energy icon", energy.transform, Zero));
         energy.EnergyFullFX = Make("Energy full", energy.transform, Zero);
-        energy.ActivationHelp = Make("Energy activation help", energy.transform, Zero);
+        energy.ActivationHelp = Inactive(Make("Energy activation help", energy.transform, Zero));
+        Button("ActivateVRPower", energy.ActivationHelp.transform, Vector3.up * 0.8f, "VR power", eMapState.Running);
         energy.UsageHelpText = Make("Energy usage help", energy.transform, Zero);
         energy.PowerNameText = Text("Energy power name", energy.transform, Zero);
 
-        UIWaveDisplay waves = Button<UIWaveDisplay>("Waves", hud.transform, new Vector3(0, 3.6f, -6), "ShowTooltip", null);
+        UIWaveDisplay waves = Button<UIWaveDisplay>("Waves", hud.transform, new Vector3(0, 5.4f, -6), "ShowTooltip", null);
         waves.CurrentWaveTextIndicator = Text("Wave", waves.transform, Vector3.left * 0.3f);
         waves.MaxWavesTextIndicator = Text("Waves total", waves.transform, Vector3.right * 0.3f);
         waves.NextWaveDisplayObject = Make("Next wave", waves.transform, Vector3.down * 0.4f);
         waves.NextWaveLabel = Text("Next wave label", waves.NextWaveDisplayObject.transform, Zero);
         waves.WaveIconContainer = Make("Wave icons", waves.NextWaveDisplayObject.transform, Zero).transform;
+        waves.WaveIconInfos = CGame.GameDB.GetProtos<CEntityProto>().Values.Where(e => e.EntityType == eEntityType.Creep).Select(e => new WaveIconInfo
+        {
+            ProtoName = e.Name, NextWaveIconObject = Inactive(Text("Wave icon", waves.WaveIconContainer, Vector3.right * 0.8f, e.GetDisplayName()).gameObject)
+        }).ToArray();
         waves.VehicleTooltip = VehicleCard(waves.transform);
         Inactive(waves.VehicleTooltip.gameObject);
         waves.HoveredObject = Make("Hovered", waves.transform, Zero);
@@ -506,7 +559,7 @@ public static class Host
 
         foreach (eMapState state in new[] { eMapState.Paused, eMapState.Won, eMapState.Lost })
         {
-            MapStateShowHideHelper menu = Add<MapStateShowHideHelper>(Make(state + " menu", hud.transform, new Vector3(0, 2.1f, -6)));
+            MapStateShowHideHelper menu = Add<MapStateShowHideHelper>(Make(state + " menu", hud.transform, new Vector3(0, 3.8f, -6)));
             menu.ActiveMapStates = new[] { state };
             menu.ShowHideObjects = new[] { Text(state + " title", menu.transform, Zero, "Map " + state.ToString().ToLowerInvariant()).gameObject };
         }
@@ -519,10 +572,18 @@ public static class Host
         GameObject road = Make("Road", null, new Vector3(0, -0.1f, 15));
         road.layer = LayerMask.NameToLayer("Road");
         Add<BoxCollider>(road).size = new Vector3(6, 0.2f, 60);
-        Add<BezierSpline>(Make("Ambient route", null, Zero));
-        Waypoint<CreepSpawner>("Spawner Land", new Vector3(0, 0, 40), eEntityMoveType.Land);
+        // a loop of four quarter circles, 20 around, 12 above the valley
+        BezierSpline route = Add<BezierSpline>(Make("Ambient route", null, new Vector3(0, 12, 15)));
+        route.points = new Vector3[13];
+        for (int i = 0; i < 13; i++)
+        {
+            float a = Mathf.PI / 2 * (i / 3 + (i % 3 == 2 ? 1 : 0));
+            Vector3 corner = new Vector3(Mathf.Cos(a), 0, Mathf.Sin(a)) * 20, tangent = new Vector3(-Mathf.Sin(a), 0, Mathf.Cos(a)) * 11;
+            route.points[i] = i % 3 == 0 ? corner : i % 3 == 1 ? corner + tangent : corner - tangent;
+        }
+        Waypoint<CreepSpawner>("Spawner Land", new Vector3(0, 0, 25), eEntityMoveType.Land);
         Waypoint<CreepGoal>("Goal Land", new Vector3(0, 0, -10), eEntityMoveType.Land);
-        Waypoint<CreepSpawner>("Spawner Air", new Vector3(4, 6, 40), eEntityMoveType.Air);
+        Waypoint<CreepSpawner>("Spawner Air", new Vector3(4, 6, 25), eEntityMoveType.Air);
         Waypoint<CreepGoal>("Goal Air", new Vector3(4, 6, -10), eEntityMoveType.Air);
 
         for (int i = 0; i < 6; i++)
@@ -611,7 +672,9 @@ public static class Host
         link.RootVisual = Make("Visual", go.transform, Zero).transform;
         link.AttachTransforms = new[] { Attach(go.transform, 1), Attach(go.transform, -1) };
         link.ShieldObject = Mesh("Shield", go.transform, Zero).gameObject;
-        Pick<SelectableUnit>("Select", go.transform, Zero, "Hack").HealthBarPrefab = Asset("Health bar", HealthBar);
+        SelectableUnit select = Pick<SelectableUnit>("Select", go.transform, Zero, "Hack");
+        select.HealthBarPrefab = Asset("Health bar", HealthBar);
+        select.HackReticlePrefab = Asset("Hack reticle", () => Inactive(Text("Hack reticle", null, Zero, "Hack").gameObject));
         return go;
     }
 
@@ -752,6 +815,11 @@ public static class Host
         card.DisplayNameText = Text("Tower card name", card.transform, Zero);
         card.DescriptionText = Text("Tower card description", card.transform, Vector3.down * 0.3f);
         card.CostText = Text("Tower card cost", card.transform, Vector3.down * 0.6f);
+        card.Level2DescriptionText = Text("Tower card level 2", card.transform, Vector3.down * 0.9f);
+        card.Level3DescriptionText = Text("Tower card level 3", card.transform, Vector3.down * 1.2f);
+        card.PowerText = Text("Tower card power", card.transform, Vector3.down * 1.5f);
+        card.RangeText = Text("Tower card range", card.transform, Vector3.down * 1.8f);
+        card.CooldownText = Text("Tower card cooldown", card.transform, Vector3.down * 2.1f);
         return card;
     }
 

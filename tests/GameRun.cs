@@ -52,7 +52,7 @@ static class GameRun
     {
         Assert.True(Host.Look(target), "no " + target);
         Selectable looked = CPlayerController.CurrentSelectable;
-        Assert.True(looked != null && (looked.name == target || looked.transform.parent.name == target), target + " not selected");
+        Assert.True(looked != null && (looked.name == target || target.StartsWith(looked.transform.parent.name)), target + " not selected");
         Host.Press(button);
     }
 

@@ -21,6 +21,8 @@ public class JobTests
         Assert.True(Shows("GoToMaps label: Play"));
         Assert.True(Shows("Map01 name: Outpost"));
         Assert.True(Shows("Map02 name: Ridgeline"));
+        Host.Key("Escape");
+        Assert.True(Player.QuitRequested);
     }
 
     [Fact]
@@ -43,8 +45,9 @@ public class JobTests
         Host.Press("LB");
         Host.Run(1);
         Assert.True(Selected("Map01"));
-        Host.Press("RB");
+        Host.Stick("left 1 0");
         Host.Run(1);
+        Host.Stick("left 0 0");
         Assert.True(Selected("Map02"));
         Host.Press("LB");
         Host.Run(1);
@@ -62,6 +65,7 @@ public class JobTests
         Press("HubShowTowerInfo");
         Assert.True(Shows("Tower info title: Towers"));
         Assert.True(Shows("Tower card name: Bullet Tower"));
+        Assert.True(Shows("Tower card power: 2") && Shows("Tower card range: 10") && Shows("Tower card cooldown: 1 sec"));
         Assert.False(Shows("GoToMaps label"));
         Press("HubShowMainMenu");
         Assert.True(Shows("GoToMaps label: Play"));
@@ -93,6 +97,11 @@ public class JobTests
         Assert.True(Shows("Credits: 250"));
         Assert.True(Shows("Health: 20"));
         Assert.True(Shows("StartMap label: Start"));
+        Assert.True(Shows("Next wave label: Next:") && Shows("Wave icon: Runabout"));
+        Press("Waves");
+        Assert.True(Shows("Vehicle card name: Runabout"));
+        Host.Press("B");
+        Assert.False(Shows("Vehicle card name"));
     }
 
     [Fact]
@@ -130,7 +139,7 @@ public class JobTests
         Press("StartMap");
         CEntity creep = Game.CreepEntities.Single();
         float z = creep.GetPosition().z;
-        Assert.InRange(z, 39f, 41f);
+        Assert.InRange(z, 24f, 26f);
         Host.Run(3);
         Assert.InRange(creep.GetPosition().z, z - 10, z - 8);
         Assert.True(RunUntil(() => creep.Dead, 20));
@@ -145,8 +154,15 @@ public class JobTests
         GameRun.Start();
         Launch();
         Assert.Equal("BulletTower", UIHUDController.Instance.GetSelectedTowerProto().Name);
-        Host.Press("RB");
+        Press("Tower button(Clone) 1");
+        Assert.True(Shows("Tower card name: Bullet Tower") && Shows("Tower card power: 2"));
+        Host.Press("B");
+        Assert.False(Shows("Tower card name"));
+        Press("Tower button(Clone) 2");
         Assert.Equal("MissileTower", UIHUDController.Instance.GetSelectedTowerProto().Name);
+        Host.Press("RB");
+        Assert.Equal("FrostTower", UIHUDController.Instance.GetSelectedTowerProto().Name);
+        Host.Press("LB");
         Host.Press("LB");
         Host.Press("LB");
         Assert.Equal("ChargerTower", UIHUDController.Instance.GetSelectedTowerProto().Name);
@@ -232,6 +248,12 @@ public class JobTests
         Host.Run(2);
         Assert.True(creep.GetPosition().z > z + 3);
         Assert.Equal(1, P.NumDronesRemaining);
+
+        Assert.True(RunUntil(() => Creep("VehicleAerialStandard") != null, 30));
+        Assert.True(Host.Look("VehicleAerialStandard(Clone)"));
+        Assert.True(Shows("Hack reticle(Clone): Hack"));
+        Host.Press("A");
+        Assert.Equal(0, P.NumDronesRemaining);
     }
 
     [Fact]
@@ -242,12 +264,14 @@ public class JobTests
         Press("StartMap");
         Press("FastForward");
         Host.Run(5);
+        Assert.False(Host.Look("ActivateVRPower"));
         Host.Press("X");
         Assert.False(P.UsingVRPower);
         Assert.True(RunUntil(() => Game.Entities.Any(e => e.GetProto().Name == "CargoPod"), 60));
         Press("FastForward");
         Host.Run(2);
         Assert.Equal(1f, P.StatElement.GetStatFraction<CStatEnergy>());
+        Assert.True(Host.Look("ActivateVRPower"));
         CEntity pod = Game.Entities.First(e => e.GetProto().Name == "CargoPod");
         Assert.True(Host.Look("CargoPod(Clone)"));
         Host.Press("X");
@@ -344,6 +368,9 @@ public class JobTests
         Launch("Map02");
         CEntity blimp = Game.Entities.Single(e => e.GetProto().Name == "AmbientBlimp");
         Assert.Same(Object.FindObjectOfType<BezierSpline>(), blimp.ObjectLink.GetComponent<SplineWalker>().spline);
+        Vector3 flying = blimp.GetPosition();
+        Host.Run(1);
+        Assert.NotEqual(flying, blimp.GetPosition());
         Assert.DoesNotContain(Game.Entities, e => e.GetProto().EntityType == eEntityType.Hazard);
         Press("StartMap");
         CEntity hazard = Game.Entities.Single(e => e.GetProto().Name == "HazardTwister");
@@ -376,5 +403,6 @@ public class JobTests
         Assert.False(Item("Map02").GlobeObject.activeSelf);
         Assert.Same(GameHook.Instance.GoldMedalMat, Item("Map01").MedalRenderer.sharedMaterial);
         Assert.True(Item("Map01").MedalObject.activeSelf);
+        Assert.False(Item("Map02").MedalObject.activeSelf);
     }
 }

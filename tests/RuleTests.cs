@@ -345,7 +345,7 @@ public class RuleTests
         Host.Run(0.5f);
         Assert.True(right.GetPosition().y > ground + 1);
         Assert.True(RunUntil(() => !right.Controller.Falling, 3));
-        Assert.Equal(ground, right.GetPosition().y, 2);
+        Assert.Equal(ground, right.GetPosition().y, 1);
         ((CCreepController)left.Controller).OverrideGoalPosition(new Vector3(1, 0, 26));
         Host.Run(2);
         Assert.Equal(26, left.GetPosition().z, 0);

@@ -313,8 +313,8 @@ public class JobTests
     [Fact]
     public void Map_LostThenReplayedThenQuitToHub()
     {
-        GameRun.Start(null, p => p.UnlockMap("Map02"));
-        Launch("Map02");
+        GameRun.Start();
+        Launch();
         Press("Socket 6");
         Assert.False(Socket(6).Frozen);
         Press("StartMap");
@@ -338,7 +338,7 @@ public class JobTests
         Assert.True(RunUntil(() => Scene == "hub", 2));
         Host.Run(1);
         Assert.Null(Map);
-        Assert.True(Selected("Map02"));
+        Assert.True(Selected("Map01"));
     }
 
     [Fact]

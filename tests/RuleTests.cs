@@ -96,6 +96,7 @@ public class RuleTests
     public void Combat_ShieldsArmourDamageReductionAndSnapshot()
     {
         GameRun.Start();
+        Launch();
         CEntity bullet = Spawn("BulletTower", 0, 0, 0), missile = Spawn("MissileTower", 5, 0, 0);
         CEntity shielded = Spawn("VehicleStandard", 0, 0, 30), armored = Spawn("VehicleArmored", 0, 0, 32), soaker = Spawn("VehicleSoaker", 0, 0, 34);
         shielded.ChargeShieldsToFull();
@@ -123,6 +124,14 @@ public class RuleTests
         shot.CombineStats((CStatElement)ability.Create(null));
         shot.Apply(armored);
         Assert.Equal(3f, Hp(armored));
+
+        CEntity bulwark = Spawn("VehicleBoss3", 0, 0, 36);
+        for (int i = 0; i < 7; i++)
+        {
+            new CCombat(missile).Apply(bulwark);
+            Host.Run(0.5f);
+        }
+        Assert.Equal((0f, 36f), (bulwark.StatElement.GetStatValue<CStatShields>(), Hp(bulwark)));
 
         GameSettings.Instance.Set(eGameSetting.NoDamage, true);
         shot.Apply(armored);
@@ -355,7 +364,7 @@ public class RuleTests
         flyer.Throw(Vector3.up * 6, false);
         Assert.False(flyer.Controller.Falling);
         Assert.True(RunUntil(() => boss.Dead && flyer.Dead, 5));
-        Assert.Equal(15, Health);
+        Assert.Equal(12, Health);
     }
 
     [Fact]

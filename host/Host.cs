@@ -73,7 +73,8 @@ public static class Host
 
     // ---- the player's part ----
 
-    // Once per process: the game's own statics (CGame.Instance, CResourceCache, ...) outlive Player.Reset.
+    // The game's own statics (CGame.Instance, CResourceCache, ...) outlive Player.Reset: a caller that sets up again
+    // (as the tests do) clears them first.
     public static void Setup(string persistentDataPath)
     {
         Player.Reset();

@@ -6,11 +6,11 @@ using UnityEngine;
 /// </summary>
 public class CCreepController : CEntityController
 {
-    private const float LaneWidth = 1f;
-    private const float LookAheadDistance = 2f;
-    private const float ReachedDistance = 0.5f;
-    private const float WaypointSpacing = 1f;
-    private const float TurnDegreesPerMeter = 90f;
+    private const float mLaneWidth = 1f;
+    private const float mLookAheadDistance = 2f;
+    private const float mReachedDistance = 0.5f;
+    private const float mWaypointSpacing = 1f;
+    private const float mTurnDegreesPerMeter = 90f;
 
     private Vector3 mGoalRouteStart;
     private Vector3 mGoalRouteEnd;
@@ -65,11 +65,11 @@ public class CCreepController : CEntityController
     }
 
     /// <summary>
-    /// Route points lie every WaypointSpacing back from the goal; counts those still ahead.
+    /// Route points lie every mWaypointSpacing back from the goal; counts those still ahead.
     /// </summary>
     public uint WaypointsToGoal()
     {
-        return (uint)(Mathf.Sqrt(GetRealDistanceToGoalSquared()) / WaypointSpacing) + 1;
+        return (uint)(Mathf.Sqrt(GetRealDistanceToGoalSquared()) / mWaypointSpacing) + 1;
     }
 
     public float GetRealDistanceToGoalSquared()
@@ -107,7 +107,7 @@ public class CCreepController : CEntityController
         GetLane(mRouteStart, mRouteEnd, out start, out end);
 
         Vector3 position = ControlTarget.GetPosition();
-        if ((end - position).sqrMagnitude < ReachedDistance * ReachedDistance)
+        if ((end - position).sqrMagnitude < mReachedDistance * mReachedDistance)
         {
             if (!mOverridden)
             {
@@ -120,7 +120,7 @@ public class CCreepController : CEntityController
         // Steer for a point on the lane a little ahead of the creep, so it joins its lane.
         Vector3 route = end - start;
         Vector3 routeDir = route.normalized;
-        float along = Mathf.Min(Vector3.Dot(position - start, routeDir) + LookAheadDistance, route.magnitude);
+        float along = Mathf.Min(Vector3.Dot(position - start, routeDir) + mLookAheadDistance, route.magnitude);
         Vector3 heading = (start + routeDir * along - position).normalized;
 
         Vector3 flatHeading = new Vector3(heading.x, 0f, heading.z);
@@ -143,7 +143,7 @@ public class CCreepController : CEntityController
         if (flatHeading.sqrMagnitude > 0f)
         {
             ControlTarget.SetRotation(Quaternion.RotateTowards(ControlTarget.GetRotation(),
-                Quaternion.LookRotation(flatHeading), SimTime.deltaFixedTime * maxSpeed * TurnDegreesPerMeter));
+                Quaternion.LookRotation(flatHeading), SimTime.deltaFixedTime * maxSpeed * mTurnDegreesPerMeter));
         }
     }
 
@@ -163,7 +163,7 @@ public class CCreepController : CEntityController
         flatDir.y = 0f;
         flatDir = flatDir.normalized;
 
-        Vector3 offset = Vector3.Cross(Vector3.up, flatDir) * (((int)Lane - (int)eRoadLane.Center) * LaneWidth);
+        Vector3 offset = Vector3.Cross(Vector3.up, flatDir) * (((int)Lane - (int)eRoadLane.Center) * mLaneWidth);
         if (flatDir.sqrMagnitude > 0f)
         {
             offset += Quaternion.LookRotation(flatDir) * FormationOffset;

@@ -178,7 +178,10 @@ public class UIHUDController : MonoBehaviour
 
 	bool OnIntroContinuePressed(Selectable selectable, string command)
 	{
-		if (mIntroContinueSelectable != null) mIntroContinueSelectable.SelectableActivatedHandler -= OnIntroContinuePressed;
+		if (mIntroContinueSelectable != null)
+		{
+			mIntroContinueSelectable.SelectableActivatedHandler -= OnIntroContinuePressed;
+		}
 
 		for (int i = 0; i < MapIntroHideObjects.Length; i++)
 		{

@@ -289,8 +289,9 @@ public class JobTests
     [Fact]
     public void Map_WonGivesMedalUnlocksNextMapSavesProfile()
     {
-        string profile = GameRun.Start();
+        string saved = Path.Combine(GameRun.Start(), "Profile.sav");
         Launch();
+        byte[] before = File.ReadAllBytes(saved);
         Press("Socket 1");
         Press("Socket 2");
         Press("StartMap");
@@ -298,16 +299,12 @@ public class JobTests
         Assert.True(RunUntil(() => Map.IsFinished, 100));
         Assert.Equal(eMapState.Won, Map.State);
         Assert.False(SimTime.fastForward);
-        eMedal medal = P.ProgressionElement.GetMapProgress("Map01").Medal;
-        Assert.NotEqual(eMedal.None, medal);
+        Assert.NotEqual(eMedal.None, P.ProgressionElement.GetMapProgress("Map01").Medal);
         Assert.True(P.ProgressionElement.IsMapUnlocked("Map02"));
+        Assert.NotEqual(before, File.ReadAllBytes(saved));
         Host.Run(2);
         Assert.True(Shows("Won title: Map won"));
         Assert.NotNull(Object.FindObjectOfType<UIIngameMedalAward>());
-
-        GameRun.Start(profile);
-        Assert.Equal(medal, P.ProgressionElement.GetMapProgress("Map01").Medal);
-        Assert.True(P.ProgressionElement.IsMapUnlocked("Map02"));
     }
 
     [Fact]

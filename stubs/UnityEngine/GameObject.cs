@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool active = true;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -25,13 +24,10 @@ namespace UnityEngine
         }
 
         public Transform transform => tr;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (tr.par == null || tr.par.go.activeInHierarchy);
-        public SceneManagement.Scene scene => new SceneManagement.Scene(tr.root.go.scn);
         internal bool IsAsset => tr.root.go.scn == null;
 
         public void SetActive(bool value)
@@ -102,7 +98,6 @@ namespace UnityEngine
             var l = new List<Component>(); Collect(l, includeInactive, false);
             return l.Find(t.IsInstanceOfType);
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var l = new List<T>(); Collect(l, includeInactive, false);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): renderers, materials, shaders, meshes, particles, cameras, lights, animation (data holders).
+// Stand-in for the Unity engine (UnityEngine): renderers, materials, shaders, meshes, particles, cameras, animation (data holders).
 using System;
 using System.Collections.Generic;
 
@@ -27,19 +27,14 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<int, object>(source.props); }
         public Material() : this(Shader.Find("Standard")) { }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
         public bool HasProperty(int nameID) => props.ContainsKey(nameID);
         T Get<T>(int id) => props.TryGetValue(id, out var v) && v is T t ? t : default;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => props.TryGetValue(nameID, out var v) && v is Vector4 c ? (Color)c : default;
         public void SetColor(string name, Color color) => SetColor(Shader.PropertyToID(name), color);
         public void SetColor(int nameID, Color color) => props[nameID] = (Vector4)color;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => Get<float>(nameID);
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => props[nameID] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public Vector4 GetVector(int nameID) => Get<Vector4>(nameID);
         public void SetVector(string name, Vector4 vector) => SetVector(Shader.PropertyToID(name), vector);
         public void SetVector(int nameID, Vector4 vector) => props[nameID] = vector;
@@ -52,7 +47,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_Mesh;
         public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-        public Mesh mesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
     public class Renderer : Component
@@ -149,16 +143,6 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour
-    {
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] float m_Intensity = 1;
-        public Color color { get => m_Color; set => m_Color = value; }
-        public float intensity { get => m_Intensity; set => m_Intensity = value; }
-    }
-
-    public class AudioListener : Behaviour { }
-
     public class TextMesh : Component
     {
         [SerializeField] string m_Text = "";
@@ -186,9 +170,6 @@ namespace UnityEngine
         [SerializeField] Keyframe[] m_Keys;
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = value; }
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         public float Evaluate(float time)
         {
             var k = m_Keys;

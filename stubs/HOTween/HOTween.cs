@@ -22,7 +22,7 @@ namespace Holoville.HOTween.Core.Easing
 
 namespace Holoville.HOTween
 {
-    public enum EaseType { Linear, EaseOutQuad, EaseInOutQuad, EaseOutCubic, EaseInOutCubic, EaseOutQuint, EaseOutBack, EaseOutElastic }
+    public enum EaseType { EaseOutQuad, EaseInOutQuad, EaseOutCubic, EaseInOutCubic, EaseOutQuint, EaseOutBack, EaseOutElastic }
 
     public interface IHOTweenComponent { }
 
@@ -263,7 +263,6 @@ namespace Holoville.HOTween
         {
             switch (e)
             {
-                case EaseType.Linear: return t;
                 case EaseType.EaseInOutQuad: return t < 0.5f ? 2 * t * t : -2 * t * t + 4 * t - 1;
                 case EaseType.EaseOutCubic: t -= 1; return t * t * t + 1;
                 case EaseType.EaseInOutCubic:

@@ -1,4 +1,4 @@
-// Stand-in for Master Audio (DarkTonic.MasterAudio): plays no sound; keeps the current playlist, its volume and whether it plays.
+// Stand-in for Master Audio (DarkTonic.MasterAudio): plays no sound; keeps the current playlist.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,9 +10,6 @@ namespace DarkTonic.MasterAudio
         {
             public string playlistName;
         }
-
-        public static float PlaylistVolume { get; private set; } = 1;
-        public static bool PlaylistPlaying { get; private set; } = true;
 
         static PlaySoundResult Result()
         {
@@ -57,27 +54,22 @@ namespace DarkTonic.MasterAudio
         public static void ChangePlaylistByName(string playlistName, bool playFirstClip)
         {
             PlaylistController.Instances[0].CurrentPlaylist = new Playlist { playlistName = playlistName };
-            PlaylistPlaying = playFirstClip;
         }
 
         public static void FadePlaylistToVolume(float targetVolume, float fadeTime)
         {
-            PlaylistVolume = targetVolume;
         }
 
         public static void FadeAllPlaylistsToVolume(float targetVolume, float fadeTime)
         {
-            PlaylistVolume = targetVolume;
         }
 
         public static void RestartPlaylist()
         {
-            PlaylistPlaying = true;
         }
 
         public static void StopPlaylist()
         {
-            PlaylistPlaying = false;
         }
     }
 

@@ -14,8 +14,6 @@ namespace rds
 
     public interface IRDSTable : IRDSObject
     {
-        int Count { get; set; }
-        IEnumerable<IRDSObject> Contents { get; }
         IEnumerable<IRDSObject> Result { get; }
     }
 
@@ -38,11 +36,6 @@ namespace rds
         public bool Always { get; set; }
         public bool Enabled { get; set; }
         public int Count { get; set; }
-
-        public IEnumerable<IRDSObject> Contents
-        {
-            get { return mContents; }
-        }
 
         // Always entries first (once each), then weighted draws up to Count; a Unique entry at most once.
         public IEnumerable<IRDSObject> Result

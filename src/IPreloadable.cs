@@ -1,4 +1,3 @@
 public interface IPreloadable
 {
-    void Preload();
 }

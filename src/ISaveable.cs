@@ -1,5 +1,3 @@
 public interface ISaveable
 {
-    void Save(ES2Writer writer);
-    void Load(ES2Reader reader, int version);
 }

@@ -73,12 +73,6 @@ namespace UnityEngine
             foreach (var c in comps) if (!c.destroyed && c is T r) return r;
             return default;
         }
-        public T[] GetComponents<T>()
-        {
-            var l = new List<T>();
-            foreach (var c in comps) if (!c.destroyed && c is T r) l.Add(r);
-            return l.ToArray();
-        }
 
         void Collect<T>(List<T> l, bool inactive, bool first)
         {
@@ -103,20 +97,7 @@ namespace UnityEngine
             var l = new List<T>(); Collect(l, includeInactive, false);
             return l.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = tr; t != null; t = t.par)
-                if (t.go.activeInHierarchy) { var r = t.go.GetComponent<T>(); if (r != null) return r; }
-            return default;
-        }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!Player.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
         public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)

@@ -161,15 +161,13 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         [SerializeField] Keyframe[] m_Keys;
-        public AnimationCurve() : this(new Keyframe[0]) { }
-        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
+        public AnimationCurve() { m_Keys = new Keyframe[0]; }
         public float Evaluate(float time)
         {
             var k = m_Keys;

@@ -496,8 +496,9 @@ public static class Host
     }
 
     // A map: a road along +Z from the spawners (z 25, within the 40 m that the player's gaze reaches in a map) to the
-    // goals (z -10), six sockets beside it (the last one frozen), the HUD between the player (z -14) and the road, above
-    // the view down the road.
+    // goals (land z -10; air z -4, beyond the HUD, so what ends its flight there can't hang in front of its buttons),
+    // six sockets beside it (the last one frozen), the HUD between the player (z -14) and the road, above the view
+    // down the road.
     static void BuildMap()
     {
         UIHUDController hud = Add<UIHUDController>(Make("HUD", null, Zero));
@@ -585,7 +586,7 @@ public static class Host
         Waypoint<CreepSpawner>("Spawner Land", new Vector3(0, 0, 25), eEntityMoveType.Land);
         Waypoint<CreepGoal>("Goal Land", new Vector3(0, 0, -10), eEntityMoveType.Land);
         Waypoint<CreepSpawner>("Spawner Air", new Vector3(4, 6, 25), eEntityMoveType.Air);
-        Waypoint<CreepGoal>("Goal Air", new Vector3(4, 6, -10), eEntityMoveType.Air);
+        Waypoint<CreepGoal>("Goal Air", new Vector3(4, 6, -4), eEntityMoveType.Air);
 
         for (int i = 0; i < 6; i++)
         {

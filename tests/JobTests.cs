@@ -305,6 +305,8 @@ public class JobTests
         Host.Run(2);
         Assert.True(Shows("Won title: Map won"));
         Assert.NotNull(Object.FindObjectOfType<UIIngameMedalAward>());
+        Press("NextMap");
+        Assert.True(RunUntil(() => Scene == "map02", 10));
     }
 
     [Fact]

@@ -43,7 +43,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(t, true);
             c.go = this;
             comps.Add(c);
-            if (c is MonoBehaviour mb) Player.behaviours.Add(mb);
+            if (c is MonoBehaviour mb) Player.AddBehaviour(mb);
             return c;
         }
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -24,7 +23,7 @@ namespace UnityEngine
 
         static Player() { layers[0] = "Default"; }
 
-        internal static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+        static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
 
         public static string DataPath { get; set; } = "";
         public static string PersistentDataPath { get; set; } = "";
@@ -33,6 +32,9 @@ namespace UnityEngine
         public static void RegisterPrefab(string path, Func<GameObject> build) => prefabs[path] = build;
         // As Unity's Script Execution Order setting: Update, FixedUpdate and LateUpdate run by order (default 0), then creation.
         public static void SetExecutionOrder(Type type, int order) => executionOrder[type] = order;
+        static int OrderOf(MonoBehaviour mb) => executionOrder.TryGetValue(mb.GetType(), out int o) ? o : 0;
+        // behaviours stay sorted by execution order, then creation
+        internal static void AddBehaviour(MonoBehaviour mb) => behaviours.Insert(behaviours.FindLastIndex(b => OrderOf(b) <= OrderOf(mb)) + 1, mb);
         public static bool QuitRequested { get; internal set; }
 
         public static GameObject BuildAsset(Func<GameObject> build)
@@ -146,7 +148,7 @@ namespace UnityEngine
 
         static void Call(Func<Msgs, MethodInfo> sel)
         {
-            foreach (var mb in behaviours.OrderBy(b => executionOrder.TryGetValue(b.GetType(), out int o) ? o : 0).ToArray())
+            foreach (var mb in behaviours.ToArray())
                 if (!mb.destroyed && mb.onEnabled && mb.started) { var m = sel(MsgsOf(mb.GetType())); if (m != null) Invoke(mb, m, null); }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Application, WWW, Debug, Input, Cursor, Screen, Gizmos, attributes, VR settings.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -69,7 +70,7 @@ namespace UnityEngine
     // The host's keyboard: a key set down or up takes effect at the next frame; GetKeyDown/GetKeyUp hold during exactly that frame.
     public class Input
     {
-        static readonly System.Collections.Generic.Dictionary<KeyCode, (bool prev, bool down, int frame)> keys = new System.Collections.Generic.Dictionary<KeyCode, (bool, bool, int)>();
+        static readonly Dictionary<KeyCode, (bool prev, bool down, int frame)> keys = new Dictionary<KeyCode, (bool, bool, int)>();
         public static void SetKey(KeyCode key, bool down) => keys[key] = (GetKey(key), down, Time.frameCount + 1);
         public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out var k) && (Time.frameCount >= k.frame ? k.down : k.prev);
         public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out var k) && Time.frameCount == k.frame && k.down && !k.prev;

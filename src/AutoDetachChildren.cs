@@ -32,6 +32,8 @@ public class AutoDetachChildren : MonoBehaviour
         // move back to our original pose
         for (int i = 0; i < mDetachHelpers.Count; ++i)
         {
+            if (mDetachHelpers[i] == null)
+                continue;
             mDetachHelpers[i].OnParentEnabled(transform);
             mDetachHelpers[i].gameObject.SetActive(true);
         }

@@ -20,6 +20,8 @@ public class CAbilityVRPowerMassTransit : CAbilityVRPower {
 
 	public CAbilityVRPowerMassTransitProto GetProto() { return mProto as CAbilityVRPowerMassTransitProto; }
 
+	public override int GetRemainingShots() { return GetProto().MaxShots - mShotsFired; }
+
 	protected override void OnCleanup() {
 		UIVRPowerMassTransitHUD.SetRunningVRPower(null);
 

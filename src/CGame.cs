@@ -166,6 +166,10 @@ public class CGame
             }   
         }
 
+        for (int i = 0; i < mEntitiesToRemove.Count; i++)
+        {
+            mEntitiesToRemove[i].Cleanup();
+        }
         mEntitiesToRemove.Clear();
 
         if (sceneTransition)

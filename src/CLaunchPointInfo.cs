@@ -25,7 +25,7 @@ public class CLaunchPointInfo
         }
         
         Vector3 baseLocal = LaunchVisual.localPosition;
-        Vector3 localForward = LaunchVisual.InverseTransformDirection(LaunchVisual.forward);
+        Vector3 localForward = LaunchVisual.localRotation * Vector3.forward;
         Vector3 kickedLocal = baseLocal - (RecoilDistance * localForward);
         mRecoilSequence = new Sequence(new SequenceParms().AutoKill(false));
         mRecoilSequence.Append(HOTween.To(LaunchVisual.transform, RecoilDurationIn, new TweenParms().Prop("localPosition", kickedLocal)));

@@ -607,7 +607,7 @@ public class CMap : IConditionQuery
         mRDSEntitiesToSpawn.RemoveAt(0);
 
         Vector3 offset = Vector3.zero;
-        if (mFormationOffsets.Count > 0)
+        if (mFormationOffsets.Count > 0 && rdsEntity.ProtoName.CompareTo("VehicleAerialStandard") == 0)
         {
             offset = mFormationOffsets[0];
             mFormationOffsets.RemoveAt(0);

@@ -86,7 +86,8 @@ public class CPlayer : CEntity, ICurrencyOwner, ISaveable {
 
     public void OnEndlessRoundCompleted(CMap map) {
         var currentDroneCount = map.GetDroneCount();
-        var numToAdd = System.Math.Min(map.Proto.EndlessRoundDroneReplenishCount, currentDroneCount - NumDronesRemaining);
+        var numBusy = mDrones.FindAll(drone => !drone.Dead && drone.AbilityElement.IsRunningAbilityOfType<CAbilityHackCreep>()).Count;
+        var numToAdd = System.Math.Min(map.Proto.EndlessRoundDroneReplenishCount, currentDroneCount - NumDronesRemaining - numBusy);
         if (numToAdd > 0) {
             SetupDrones(numToAdd);
         }

@@ -147,7 +147,7 @@ public class CPlayerController : CEntityController {
             var hitDir = hitComponent.transform.position - t.position;
             var hitSqDist = hitDir.sqrMagnitude;
             var dot = Vector3.Dot(t.forward, hitDir.normalized);
-            var hitAngle = Mathf.Acos(dot) * Mathf.Rad2Deg;
+            var hitAngle = Mathf.Acos(Mathf.Clamp(dot, -1f, 1f)) * Mathf.Rad2Deg;
 
             var hitScore = (hitSqDist * 1f) + // 1 point for each meter of distance
                            (hitAngle * hitAngle * hitAngle * 100f); // one point for each degree offset from the center cubed, multiplied by 100

@@ -31,7 +31,10 @@ public class CarDamageJostle : MonoBehaviour
 		mJostling = false;
 		mJostleVelocity = 0;
 		mJostleAmount = 0;
-		CarBodyTransform.localRotation = mDefaultLocalRotation;
+		if(CarBodyTransform != null)
+		{
+			CarBodyTransform.localRotation = mDefaultLocalRotation;
+		}
 	}
 	
 	// Update is called once per frame

@@ -46,6 +46,15 @@ public class SelectableSocket : Selectable
         CGame.Instance.MapSetupCompleteHandler += OnMapSetupComplete;
     }
 
+    protected override void OnEnable()
+    {
+        // OnDisable unsubscribes, so a socket enabled again subscribes again (once: Awake has subscribed).
+        CGame.Instance.MapSetupCompleteHandler -= OnMapSetupComplete;
+        CGame.Instance.MapSetupCompleteHandler += OnMapSetupComplete;
+
+        base.OnEnable();
+    }
+
     protected override void OnDisable()
     {
         CGame.Instance.MapSetupCompleteHandler -= OnMapSetupComplete;

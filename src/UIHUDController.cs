@@ -92,6 +92,8 @@ public class UIHUDController : MonoBehaviour
 
 	public void MapCleanup()
 	{
+		StopAllCoroutines ();
+
 		if (mSpawnedMedalObject != null)
 		{
 			DestroyImmediate (mSpawnedMedalObject);

@@ -37,8 +37,7 @@ public class CGameDB
 
     public bool Init()
     {
-        LoadAll();
-        return true;
+        return LoadAll();
     }
 
     // samples
@@ -112,22 +111,26 @@ public class CGameDB
         }
     }
 
-    private void LoadAll()
+    private bool LoadAll()
     {
         string path = Application.dataPath;
 
         try
         {
-            ZipFile zip = ZipFile.Read(path);
-            LoadFolderAndroid(zip, mDataPath, "/Abilities", ref AbilityProtos);
-            LoadFolderAndroid(zip, mDataPath, "/Entities", ref EntityProtos);
-            LoadFolderAndroid(zip, mDataPath, "/Maps", ref MapProtos);
-            LoadFolderAndroid(zip, mDataPath, "/LootTables", ref LootTableProtos);
+            using (ZipFile zip = ZipFile.Read(path))
+            {
+                LoadFolderAndroid(zip, mDataPath, "/Abilities", ref AbilityProtos);
+                LoadFolderAndroid(zip, mDataPath, "/Entities", ref EntityProtos);
+                LoadFolderAndroid(zip, mDataPath, "/Maps", ref MapProtos);
+                LoadFolderAndroid(zip, mDataPath, "/LootTables", ref LootTableProtos);
+            }
         }
         catch (ZipException e)
         {
             Debug.Log("Caught Exception when loading from zip: " + e);
+            return false;
         }
+        return true;
     }
 
     private void LoadFolder<T>(string path, string folder, ref Dictionary<string, T> loadedProtos) where T : CProtoData
@@ -245,8 +248,19 @@ public class CGameDB
         StringReader input = new StringReader(fileWWW.text);
         input.Read();
         XmlSerializer serializer = GetOrCreateSerializer(type);
-        T data = (T)serializer.Deserialize(input);
-        LoadFileInternal<T>(string.Empty, fullyQualifiedJarFilePath, ref protos, ref data);
+        T data = null;
+        try
+        {
+            data = (T)serializer.Deserialize(input);
+        }
+        catch (Exception e)
+        {
+            CLog.Error("failed to load proto {0} ({1})", fullyQualifiedJarFilePath, e);
+        }
+        if (data != null)
+        {
+            LoadFileInternal<T>(string.Empty, fullyQualifiedJarFilePath, ref protos, ref data);
+        }
 
         input.Close();
     }

@@ -430,7 +430,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void GameDB_BadAppFileIsCaughtMalformedProtoThrows()
+    public void GameDB_BadAppFileFailsInit_MalformedProtoIsSkipped()
     {
         GameRun.Start();
         string app = Player.DataPath;
@@ -441,17 +441,25 @@ public class RuleTests
             Player.DataPath = Path.Combine(dir, "bad.apk");
             File.WriteAllText(Player.DataPath, "not a zip");
             CGameDB empty = new CGameDB(Player.DataPath);
-            Assert.True(empty.Init());
+            Assert.False(empty.Init());
             Assert.Empty(empty.MapProtos);
             Assert.Null(empty.GetProto<CMapProto>("Map01"));
 
             Player.DataPath = Path.Combine(dir, "broken.apk");
             using (ZipArchive zip = ZipFile.Open(Player.DataPath, ZipArchiveMode.Create))
-            using (StreamWriter w = new StreamWriter(zip.CreateEntry("assets/Proto/Maps/Map01.xml").Open()))
             {
-                w.Write("\uFEFF<Map><Name>Map01</Name><Waves>");
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("assets/Proto/Maps/Map01.xml").Open()))
+                {
+                    w.Write("\uFEFF<Map><Name>Map01</Name><Waves>");
+                }
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("assets/Proto/Maps/Map02.xml").Open()))
+                {
+                    w.Write("\uFEFF<Map><Name>Map02</Name></Map>");
+                }
             }
-            Assert.Throws<InvalidOperationException>(() => new CGameDB(Player.DataPath).Init());
+            CGameDB broken = new CGameDB(Player.DataPath);
+            Assert.True(broken.Init());
+            Assert.Equal(new[] { "Map02" }, broken.MapProtos.Keys);
         }
         finally
         {

@@ -18,7 +18,7 @@ namespace Pathfinding.Ionic.Zip
         public string FileName { get; internal set; }
     }
 
-    public class ZipFile
+    public class ZipFile : IDisposable
     {
         public ICollection<ZipEntry> Entries { get; } = new List<ZipEntry>();
 
@@ -40,6 +40,11 @@ namespace Pathfinding.Ionic.Zip
             {
                 throw new ZipException("Cannot read " + fileName, e);
             }
+        }
+
+        // Read has closed the archive already: nothing is left open.
+        public void Dispose()
+        {
         }
     }
 }

@@ -113,7 +113,7 @@ public class CAbilityAdjustStat : CAbility
                         {
                             //If we are an upgrade, incase of bugs stomping the multiplier down ensure we cannot go lower than our multiplier.
                             //If we are a penalty, incase of bugs boosting the multiplier up ensure we cannot go higher than our multiplier.
-                            if ((statValue < 1f && multiplier < statValue) || (statValue > 1f && multiplier > statValue))
+                            if ((statValue > 1f && multiplier < statValue) || (statValue < 1f && multiplier > statValue))
                             {
                                 multiplier = statValue;
                             }

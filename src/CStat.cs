@@ -72,9 +72,9 @@ public abstract class CStat
 
     public virtual void SetValue(float value, bool setBase = false)
     {
-        // An unchanged value returns early, so OnChanged fires only on a real change and setBase
-        // is not applied.
-        if (value == mValue) return;
+        // An unchanged value (and base, where setBase) returns early, so OnChanged fires only on a
+        // real change.
+        if (value == mValue && (!setBase || value == mBaseValue)) return;
         
         mValue = value;
         
@@ -145,9 +145,9 @@ public abstract class CStat
             // Add sums the other stat's Value, and any other operator multiplies. For example, 10
             // combined with 1.2 gives 12.
             if (otherStat.Proto.Operator == eStatApplyOperator.Add)
-                Value += otherStat.Value;
+                mValue += otherStat.Value;
             else
-                Value *= otherStat.Value;
+                mValue *= otherStat.Value;
         }
         return this;
     }

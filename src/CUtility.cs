@@ -39,10 +39,10 @@ public static class CUtility {
         var toTarget = targetPos - startPos;
 
         //If Dot Product ==0  a = 0 and division by zero occurs
-        var dotProduct = Vector3.Dot(targetDir, targetDir) - ourSpeed * ourSpeed; 
+        var dotProduct = Vector3.Dot(targetDir, targetDir) * targetSpeed * targetSpeed - ourSpeed * ourSpeed; 
         if (dotProduct == 0) return false;
         
-        var b = 2.0f * Vector3.Dot(targetDir, toTarget); // Quadratic Equation Terms
+        var b = 2.0f * targetSpeed * Vector3.Dot(targetDir, toTarget); // Quadratic Equation Terms
         var c = Vector3.Dot(toTarget, toTarget);
 
         // get the smallest positive solution for t because this is the earliest time to hit the target

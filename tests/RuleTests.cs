@@ -84,8 +84,21 @@ public class RuleTests
         creep.StatElement.RemoveCalculateDelegate(typeof(CStatSpeedProto), slower);
         Assert.Equal(4.5f, speed.Value);
         Assert.Equal(2.5f, creep.GetRange());
+        CAbilityAdjustStatProto aura = new CAbilityAdjustStatProto { Name = "Aura", Duration = 1, SafeMultiplyAdjust = true, TargetFinders = { new CTargetFinderOwnerProto() },
+            StatsToAdjust = new List<CStatProto> { new CStatSpeedProto { BaseValue = 1.3f, Operator = eStatApplyOperator.Multiply } } };
+        Assert.True(aura.Create(creep.AbilityElement).Activate());
+        Assert.Equal(5.85, speed.Value, 3);
+        Host.Run(1.1f);
+        Assert.Equal(4.5f, speed.Value);
 
         Assert.Equal(18f, Stat(10).ApplyOtherStat(Stat(2)).ApplyOtherStat(Stat(1.5f, eStatApplyOperator.Multiply)).Value);
+        CStat boosted = Stat(10);
+        boosted.StatCalculateMultiplierHandler += faster;
+        Assert.Equal(18f, boosted.ApplyOtherStat(Stat(2)).Value);
+        CStat upgraded = Stat(10);
+        upgraded.SetBaseValue(20);
+        upgraded.Reset();
+        Assert.Equal(10f, upgraded.BaseValue);
         Assert.False(creep.Dead);
         Assert.Equal(-5f, health.AdjustValue(-20));
         Assert.Equal(0f, health.Value);
@@ -136,6 +149,11 @@ public class RuleTests
         GameSettings.Instance.Set(eGameSetting.NoDamage, true);
         shot.Apply(armored);
         Assert.Equal(3f, Hp(armored));
+
+        // A shot at 10 m/s meets a target 10 m ahead crossing at 5 m/s 30 degrees off the line to it.
+        Vector3 aim = Vector3.forward;
+        Assert.True(CUtility.CalculateInterceptDirection(Vector3.zero, 10, new Vector3(0, 0, 10), Vector3.right, 5, ref aim));
+        Assert.Equal(0.5, aim.x, 3);
     }
 
     // A bullet tower at z 20 (range 10); enemies at z 25, 28, 11 and 50 on the road and an aerial at z 24, 6 up.

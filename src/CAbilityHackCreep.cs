@@ -104,6 +104,8 @@ public class CAbilityHackCreep : CAbility
             targetEntity.SetFlag(eEntityFlag.TargetedForHacking, false);
             if (!targetEntity.CanBeHacked())
             {
+                // Skipped targets leave the list, so CompleteHack neither debuffs them nor clears their flags.
+                mTargets.RemoveAt(index--);
                 continue;
             }
 
@@ -187,6 +189,20 @@ public class CAbilityHackCreep : CAbility
         if (IsRunning)
         {
             CGame.Instance.Player.DroneReturned();
+            // A hack cut short before CompleteHack gives its targets back their flags.
+            for (int index = 0; index < mTargets.Count && mHackStage != eHackStage.Leaving; ++index)
+            {
+                CEntity targetEntity = mTargets[index] as CEntity;
+                if (targetEntity != null)
+                {
+                    targetEntity.SetFlag(eEntityFlag.TargetedForHacking, false);
+                    if (!targetEntity.IsFlagSet(eEntityFlag.Boss))
+                    {
+                        targetEntity.SetFlag(eEntityFlag.Immortal, false);
+                        targetEntity.SetFlag(eEntityFlag.Untargetable, false);
+                    }
+                }
+            }
         }
         base.Cancel();
     }

@@ -49,6 +49,8 @@ public class CEntityController {
                 }
 
                 if(mTargetEntity.Dead) {
+                    mMovingToPosition = false;
+                    mTargetEntity = null;
                     if (mMovementCallback != null) {
                         mMovementCallback(false);
                     }

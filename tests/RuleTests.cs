@@ -268,6 +268,33 @@ public class RuleTests
     }
 
     [Fact]
+    public void Hack_CancelGivesFlagsBack_TargetTurnedUnhackableIsSkipped_LostTargetReportedOnce()
+    {
+        GameRun.Start();
+        Launch();
+        CEntity creep = Drive("VehicleStandard", 0, 0, 30);
+        P.HackUnit((CUnit)creep);
+        Assert.True(RunUntil(() => creep.IsFlagSet(eEntityFlag.Immortal), 10));
+        Game.Entities.First(e => e.AbilityElement.IsRunningAbilityOfType<CAbilityHackCreep>()).AbilityElement.CancelAllAbilities();
+        Assert.Equal((false, false, false), (creep.IsFlagSet(eEntityFlag.Immortal), creep.IsFlagSet(eEntityFlag.Untargetable), creep.IsFlagSet(eEntityFlag.TargetedForHacking)));
+        Assert.Equal(2, P.NumDronesRemaining);
+
+        CEntity cloaked = Drive("VehicleStandard", 0, 0, 34);
+        P.HackUnit((CUnit)cloaked);
+        cloaked.SetFlag(eEntityFlag.Untargetable, true);
+        Host.Run(8);
+        Assert.False(cloaked.AbilityElement.IsRunningAbilityOfType<CAbilityHackedDebuff>());
+        Assert.True(cloaked.IsFlagSet(eEntityFlag.Untargetable));
+
+        int lost = 0;
+        CEntity drone = Game.Entities.First(e => e.GetProto().Name == "DroneHacker" && !e.AbilityElement.IsRunningAbilityOfType<CAbilityHackCreep>());
+        drone.Controller.FollowEntity(creep, Vector3.up, reached => lost += reached ? 0 : 1);
+        Game.Kill(creep);
+        Host.Run(0.5f);
+        Assert.Equal(1, lost);
+    }
+
+    [Fact]
     public void Waves_SpawnByIntervalWaveIntervalAndBossWarning()
     {
         GameRun.Start();

@@ -437,8 +437,9 @@ public class CMap : IConditionQuery
             return;
         }
 
-        // When nothing is alive, a normal wave spawns at once. A boss wave spawns at most 3 s from
-        // now, and this only ever pulls an existing time forward.
+        // When nothing is alive, a normal wave spawns at once, but the first spawn of an endless
+        // round keeps its delay. A boss wave spawns at most 3 s from now, and this only ever pulls
+        // an existing time forward.
         if (NumLivingSpawnedEnemies() == 0)
         {
             if (Proto.Waves[mCurrentWaveIndex].Boss) //let the players get some warning with the new boss
@@ -448,7 +449,7 @@ public class CMap : IConditionQuery
                     mNextSpawnTime = SimTime.time + 3;
                 }
             }
-            else
+            else if (!mPlayNewMusicOnSpawn)
             {
                 mNextSpawnTime = SimTime.time; // speed up subsequent spawning if all enemies are dead
             }
@@ -676,6 +677,12 @@ public class CMap : IConditionQuery
             }
 
             spawner.OnSpawned();
+        }
+
+        if (newEntity == null)
+        {
+            CLog.Error("{0} of type {1} spawned no unit", rdsEntity.ProtoName, rdsEntity.ProtoType);
+            return;
         }
 
         // Children are tracked instead of the parent, so enemy counts follow the children.

@@ -76,6 +76,23 @@ static class GameRun
 
     public static bool Shows(string text) => Host.Screen().Any(l => l.Contains(text));
 
+    // What the game prints while run runs (Debug.Log, CLog, caught exceptions).
+    public static string Output(Action run)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public static TowerSocket Socket(int n) => Object.FindObjectsOfType<TowerSocket>().First(s => s.name == "Socket " + n);
 
     // Runs until the condition holds, at most the given game seconds.

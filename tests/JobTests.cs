@@ -347,6 +347,8 @@ public class JobTests
         Launch("Map01", true);
         Assert.True(Map.Endless);
         Assert.True(Shows("Map name: Outpost Endless"));
+        Press("Socket 1");
+        Press("Socket 2");
         Press("StartMap");
         Press("FastForward");
         Assert.True(RunUntil(() => Map.CurrentRoundIndex == 1, 150));

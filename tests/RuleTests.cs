@@ -300,16 +300,20 @@ public class RuleTests
         GameRun.Start();
         Launch();
         Map.Proto.Waves[4].SpawnDelay = 10;
+        ((CRDSEntity)Map.Proto.Waves[2].Items[0]).ProtoType = "CEntityProto";
         Press("StartMap");
         float bossSetup = -1;
-        var spawns = Spawns(() =>
+        List<(float t, int round, int wave, CEntity e)> spawns = null;
+        string output = Output(() => spawns = Spawns(() =>
         {
             if (bossSetup < 0 && Map.CurrentWaveIndex == 4)
             {
                 bossSetup = Map.ElapsedTime;
             }
             return Game.CreepEntities.Any(c => c.IsFlagSet(eEntityFlag.Boss));
-        }, c => Map.CurrentWaveIndex >= 2);
+        }, c => Map.CurrentWaveIndex >= 2));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Empty(spawns.Where(s => s.wave == 2));
         float[] T(int wave) => spawns.Where(s => s.wave == wave).Select(s => s.t).ToArray();
         Assert.Equal(new[] { 0f, 1.5f, 3f, 4.5f }, T(0).Select(t => (float)Math.Round(t * 10) / 10));
         Assert.Equal(10.5, T(1)[0], 1);
@@ -337,7 +341,9 @@ public class RuleTests
         Host.Run(8);
         Assert.Equal((0, 4, eMapState.Running), (Map.CurrentRoundIndex, Map.CurrentWaveIndex, Map.State));
         Game.Kill(boss);
-        Spawns(() => Game.CreepEntities.Any(c => c.GetProto().Name == "VehicleBoss1"), c => true);
+        float killed = Map.ElapsedTime;
+        var round = Spawns(() => Game.CreepEntities.Any(c => c.GetProto().Name == "VehicleBoss1"), c => true);
+        Assert.Equal(killed + 3 + 5, round.First(s => s.round == 1).t, 0);
         Assert.Equal(eMapState.Running, Map.State);
         Assert.Equal((1, 4, 10, 10), (Map.CurrentRoundIndex, Map.CurrentWaveIndex, Map.GetCurrentWave(), Map.NumTotalWaves()));
         Assert.Equal(2, P.NumDronesRemaining);

@@ -122,7 +122,7 @@ public static class CUtility {
             x *= magnitude * damper;
             y *= magnitude * damper;
             
-            tx.localPosition = Vector3.Lerp(new Vector3(x, y, originalPos.z), originalPos, conservation);
+            tx.localPosition = Vector3.Lerp(new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z), originalPos, conservation);
 
             yield return null;
         }

@@ -249,6 +249,8 @@ public class CameraManager : MonoBehaviour {
 		if (fadeMode == eCameraFadeMode.In || fadeMode == eCameraFadeMode.OutIn) {
 			finalIntensity = 0.0f;
 		}
+		// In-out and out-in pass through the other intensity halfway, then come to the final one.
+		float targetIntensity = finalIntensity;
 		
 		while(Time.time <= fadeEndTime) {
 			float t = (Time.time - startTime) / duration;
@@ -261,12 +263,16 @@ public class CameraManager : MonoBehaviour {
 				case eCameraFadeMode.InOut:
 				case eCameraFadeMode.OutIn:
 					modifiedT = 2.0f * (0.5f - Mathf.Abs(t - 0.5f));
+					targetIntensity = 1.0f - finalIntensity;
+					if (t > 0.5f) {
+						currentOverlayIntensity = finalIntensity;
+					}
 					break;
 			}
 
 			// "echoRGBA" is "echo rgb and a" : the overlay's rgb value is the echo rgb times the current skybox texture, 
 			// and the echo a determines the intensity of the overlay. 
-			float intensity = Mathf.Lerp(currentOverlayIntensity, finalIntensity, modifiedT);
+			float intensity = Mathf.Lerp(currentOverlayIntensity, targetIntensity, modifiedT);
 
 			for (int i = 0; i < fadeRenderers.Length; i++) {
 				fadeRenderers[i].material.SetColor("_echoRGBA", Color.black.WithAlpha(intensity));

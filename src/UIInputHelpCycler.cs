@@ -81,9 +81,8 @@ public class UIInputHelpCycler : MonoBehaviour {
   }
 
   private void ComputeNextSwitchTime() {
-    //Slight fudge here to offset show durations. If we have to ignore the time b/c we're using a
-    //gamepad, the timer will be pushed off which we don't want.
-    mNextSwitchTime += ShowDuration;
+    //Counted from now, so a late start or a spell of gamepad help doesn't leave the timer behind.
+    mNextSwitchTime = Time.realtimeSinceStartup + ShowDuration;
   }
 
 }

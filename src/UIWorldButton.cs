@@ -162,7 +162,10 @@ public class UIWorldButton : MonoBehaviour
             Visual.SetActive(active);
         }
 
-        mSelectable.gameObject.SetActive(active);
+        if (mSelectable != null)
+        {
+            mSelectable.gameObject.SetActive(active);
+        }
     }
     
     protected virtual void OnDestroy()

@@ -350,6 +350,48 @@ public class RuleTests
     }
 
     [Fact]
+    public void Interface_OneHud_HelpCyclesByDuration_ButtonWithoutSelectable_ShakeAndFadeAroundStart()
+    {
+        GameRun.Start();
+        Launch();
+        UIHUDController hud = UIHUDController.Instance;
+        new GameObject("Second HUD").AddComponent<UIHUDController>();
+        Assert.Same(hud, UIHUDController.Instance);
+
+        GameObject help = new GameObject("Help");
+        help.SetActive(false);
+        UIInputHelpCycler cycler = help.AddComponent<UIInputHelpCycler>();
+        cycler.ShowOnlyGamepadIfAvailable = false;
+        cycler.HelpInfos = new[] { new CInputHelpInfo { HelpObject = new GameObject("Help 1") }, new CInputHelpInfo { HelpObject = new GameObject("Help 2") } };
+        help.SetActive(true);
+        bool first = cycler.HelpInfos[0].HelpObject.activeSelf;
+        Host.Run(1 / 60f);
+        Assert.Equal(first, cycler.HelpInfos[0].HelpObject.activeSelf);
+
+        GameObject plain = new GameObject("Plain button");
+        plain.SetActive(false);
+        UIWorldButton button = plain.AddComponent<UIWorldButton>();
+        button.FaceRenderers = new Renderer[0];
+        button.ActiveMapStates = new eMapState[0];
+        button.MainTextLabel = new GameObject("Label").AddComponent<TMPro.TextMeshPro>();
+        plain.SetActive(true);
+        Assert.Equal(191, button.MainTextLabel.faceColor.r);
+
+        Transform globe = new GameObject("Globe").transform;
+        globe.localPosition = new Vector3(5, 5, 0);
+        GameHook.Instance.StartCoroutine(CUtility.ShakeTransform(globe, 1, 0.2f));
+        Host.Run(0.5f);
+        Assert.True(Vector3.Distance(globe.localPosition, new Vector3(5, 5, 0)) < 0.3f);
+
+        Material fade = CameraManager.Instance.FadeRenderers[0].material;
+        CameraManager.Fade(eCameraType.Primary, eCameraFadeMode.OutIn, 1);
+        Host.Run(0.5f);
+        Assert.True(fade.GetColor("_echoRGBA").a > 0.9f);
+        Host.Run(0.6f);
+        Assert.Equal(0f, fade.GetColor("_echoRGBA").a);
+    }
+
+    [Fact]
     public void Costs_AffordSpendUpgradeAndSellValueByMapState()
     {
         GameRun.Start();

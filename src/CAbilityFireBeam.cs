@@ -63,6 +63,11 @@ public class CAbilityFireBeam : CAbility
 
         for (int index = 0; index < mLaunchPoints.Count; ++index)
         {
+            if (mLaunchPoints[index].LaunchOrigin == null)
+            {   // A broken launch point (see OnStartExecute) is replaced by the owner's current one.
+                mLaunchPoints[index] = OwnerEntity.GetCurrentLaunchPoint();
+                OwnerEntity.CycleLaunchPoint();
+            }
             retVal += (mLaunchPoints[index].LaunchOrigin.position / mLaunchPoints.Count);
         }
 
@@ -114,6 +119,10 @@ public class CAbilityFireBeam : CAbility
         while (Time.time >= mNextDamageTime)
         {
             DamageAllTargets();
+            if (GetProto().DamageInterval <= 0)
+            {   // No interval: damage once a frame.
+                break;
+            }
         }
     }
 

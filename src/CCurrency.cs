@@ -56,6 +56,6 @@ public class CCurrency {
             return c1;
         }
 
-        return new CCurrency(c1.CurrencyType, c1.Amount - c2.Amount);
+        return new CCurrency(c1.CurrencyType, c1.Amount > c2.Amount ? c1.Amount - c2.Amount : 0);
     }
 }

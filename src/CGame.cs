@@ -235,7 +235,7 @@ public class CGame
     {
         string path = mProfileName;
 
-        LegacyProfilePresent = false;
+        LegacyProfilePresent = ES2.Exists(OLD_PROFILE_INTERNAL_PATH);
 
         if (ES2.Exists(path))
         {

@@ -702,7 +702,10 @@ public class EntityLink : MonoBehaviour {
 
 			for (int i = 0; i < TieToGroundTransforms.Length; i++)
 			{
-				Physics.Raycast(TieToGroundTransforms[i].position + RootVisual.up * offsetUp, -RootVisual.up, out hit, rayDist, mGroundLayerMask);
+				if (!Physics.Raycast(TieToGroundTransforms[i].position + RootVisual.up * offsetUp, -RootVisual.up, out hit, rayDist, mGroundLayerMask))
+				{
+					return; // no ground in reach: leave the visual as it is
+				}
 				maxY += hit.point.y;
 				avgSurfaceNormal += hit.normal;
 				hitPts.Add(hit.point);

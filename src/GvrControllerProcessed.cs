@@ -45,9 +45,9 @@ public class GvrControllerProcessed : GvrController
         if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
         {
           if (delta.x > 0)
-            GvrControllerEventHandler.Invoke(eDaydreamControllerEvent.SwipeLeft);
-          else
             GvrControllerEventHandler.Invoke(eDaydreamControllerEvent.SwipeRight);
+          else
+            GvrControllerEventHandler.Invoke(eDaydreamControllerEvent.SwipeLeft);
         }
         else
         {

@@ -313,7 +313,7 @@ public class RuleTests
             return Game.CreepEntities.Any(c => c.IsFlagSet(eEntityFlag.Boss));
         }, c => Map.CurrentWaveIndex >= 2));
         Assert.DoesNotContain("Exception", output);
-        Assert.Empty(spawns.Where(s => s.wave == 2));
+        Assert.DoesNotContain(spawns, s => s.wave == 2);
         float[] T(int wave) => spawns.Where(s => s.wave == wave).Select(s => s.t).ToArray();
         Assert.Equal(new[] { 0f, 1.5f, 3f, 4.5f }, T(0).Select(t => (float)Math.Round(t * 10) / 10));
         Assert.Equal(10.5, T(1)[0], 1);

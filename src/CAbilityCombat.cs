@@ -21,7 +21,7 @@ public class CAbilityCombat : CAbility
         {
             // The first tick lands half an interval in. Duration 2 with 4 ticks hits at 0.25,
             // 0.75, 1.25 and 1.75.
-            mNextTickTime = SimTime.time + 0.5f * GetProto().Duration / (float)(GetProto().NumTicks);
+            mNextTickTime = SimTime.time + 0.5f * GetProto().Duration / GetProto().NumTicks;
         }
         else
         {
@@ -39,7 +39,7 @@ public class CAbilityCombat : CAbility
             while (SimTime.time >= mNextTickTime)
             {
                 ApplyCombat();
-                mNextTickTime += GetProto().Duration / (float)(GetProto().NumTicks);
+                mNextTickTime += GetProto().Duration / GetProto().NumTicks;
             }
         }
         base.OnExecute();

@@ -80,7 +80,7 @@ public class CCombat
         // do shield damage
         CStatShields targetShields = targetStatElement.GetStat<CStatShields>();
         float shieldsDamage = 0.0f;
-        if (computedPower > 0.0f && targetShields != null && (CStat)targetShields > 0.0f)
+        if (computedPower > 0.0f && targetShields != null && targetShields > 0.0f)
         {
             shieldsDamage = 1.0f;
             targetShields.AdjustValue(-shieldsDamage);
@@ -93,7 +93,7 @@ public class CCombat
         {
             float armorFactor = 1.0f;
             armorFactor *= (1.0f - StatElement.GetStatValue<CStatArmorPiercing>());
-            computedPower *= (1.0f - (armorFactor * (CStat)targetArmor));
+            computedPower *= (1.0f - (armorFactor * targetArmor));
         }
 
         // do actual damage

@@ -311,8 +311,7 @@ public class CGame
             Cleanup(false, true);
         }
         
-        CMapProto mapProto = GameDB.GetProto<CMapProto>(mapProtoName);
-        mLoadingMapProto = mapProto;
+        mLoadingMapProto = GameDB.GetProto<CMapProto>(mapProtoName);
         mCreateMapMode = mapMode;
         LastPlayedMapName = mapProtoName;
     }
@@ -614,9 +613,7 @@ public class CGame
             return null;
         }
 
-        CEntity entity = proto.Create();
-
-        return entity;
+        return proto.Create();
     }
 
     public static CEntity CreateEntity(string protoName)
@@ -634,8 +631,7 @@ public class CGame
             return null;   
         }
 
-        CEntity entity = CreateEntity(proto as CEntityProto);
-        return entity;
+        return CreateEntity(proto as CEntityProto);
     }
 
     public CEntity SpawnEntity(CEntityProto proto, Vector3 position, Quaternion rotation, CEntity attachParent = null, int attachIndex = 0)

@@ -150,7 +150,7 @@ public class CMap : IConditionQuery
             mTowerProtos.Add(CGame.GameDB.GetProto<CEntityProto>(towerProto) as CUnitProto);
         });
         UIHUDController.Instance.PopulateUI(mTowerProtos, this, init);
-        UIHUDController.Instance.SetVRPower((CAbilityProto)CGame.GameDB.GetProto<CAbilityProto>(Proto.MapVRPowerName));
+        UIHUDController.Instance.SetVRPower(CGame.GameDB.GetProto<CAbilityProto>(Proto.MapVRPowerName));
 
         if (init)
         {

@@ -37,10 +37,10 @@ public class CProjectile : CEntity
 
     public override void            OnSpawned()
     {
-        mSpeedStat = (CStatSpeed)StatElement.GetStat<CStatSpeed>();
+        mSpeedStat = StatElement.GetStat<CStatSpeed>();
         if (GetProto().SelfPropelled)
         {
-            SetVelocity(ObjectLink.transform.forward * (CStat)mSpeedStat);
+            SetVelocity(ObjectLink.transform.forward * mSpeedStat);
         }
 
         base.OnSpawned();
@@ -125,7 +125,7 @@ public class CProjectile : CEntity
             return;
         }
 
-        SetVelocity(GetRotation() * Vector3.forward * (CStat)mSpeedStat);
+        SetVelocity(GetRotation() * Vector3.forward * mSpeedStat);
     }
     
     public bool                     OnCollidedWithGround()

@@ -12,7 +12,7 @@ public class CRDSNullValue : CRDSSerializableValue<object>
     }
 
     public CRDSNullValue(double probability)
-        : base((object)null, probability, false, false, true)
+        : base(null, probability, false, false, true)
     {
     }
 }

@@ -135,7 +135,7 @@ public abstract class CStat
     {
         // A zero base returns 0 instead of dividing by zero.
         if (BaseValue == 0) return 0;
-        return Value / (float)BaseValue;
+        return Value / BaseValue;
     }
 
     public CStat ApplyOtherStat(CStat otherStat)

@@ -52,8 +52,8 @@ public class CTargetFinder : IConditionQuery
         {
             var candidate = entities[e];
 
-            if ((object)candidate == (object)mRequester) continue;
-            if ((object)candidate == (object)mRequester.GetOwner()) continue;
+            if (candidate == mRequester) continue;
+            if (candidate == mRequester.GetOwner()) continue;
             if (!candidate.CanBeTargeted()) continue;
 
             if (Proto.SortMode == eTargetSortMode.GlobalClosestToGoal) {

@@ -7,7 +7,7 @@ public class CTargetFinderLine : CTargetFinder
     public CTargetFinderLine(CTargetFinderLineProto proto, ISimTargeter requester) : base(proto, requester) 
     {
         // The sweep hits only colliders on the layer named Unit.
-        mUnitLayerMask = (LayerMask)(1 << LayerMask.NameToLayer("Unit"));
+        mUnitLayerMask = 1 << LayerMask.NameToLayer("Unit");
     }
 
     private CTargetFinderLineProto GetProto()

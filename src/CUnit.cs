@@ -96,7 +96,7 @@ public class CUnit : CEntity
                 break;
         }
 
-        return (uint)((float)val * percentage);
+        return (uint)(val * percentage);
     }
     
     public uint                 GetUpgradeCostAmount()

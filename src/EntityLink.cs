@@ -182,7 +182,7 @@ public class EntityLink : MonoBehaviour {
 						if (shared.HasProperty(m_flashMaterialPropertyID))
 						{
 							// Create flash material
-							flashMaterials[j] = Instantiate(shared) as Material;
+							flashMaterials[j] = Instantiate(shared);
 							flashMaterials[j].SetFloat(m_flashMaterialPropertyID, 1.0f);
 							flashMaterials[j].name = shared.name + "_DamageFlash";
 						}
@@ -532,7 +532,7 @@ public class EntityLink : MonoBehaviour {
 			{
 				if (mCarDamageJostle != null)
 				{
-					mCarDamageJostle.OnDamaged(dir, (float)healthDamage);
+					mCarDamageJostle.OnDamaged(dir, healthDamage);
 				}
 			}
 		}

@@ -37,7 +37,7 @@ public class EntityOutliner : MonoBehaviour
 		}
 		if(mSharedOutlineMaterialInstance == null)
 		{
-			mSharedOutlineMaterialInstance = (Material)Instantiate(OutlineMaterial);
+			mSharedOutlineMaterialInstance = Instantiate(OutlineMaterial);
 		}
 		
 		if(mOutlineColorPropertyID < 0)

@@ -97,7 +97,7 @@ public class Selectable : MonoBehaviour
 
         if (ShowGamepadHelp)
         {
-            GameObject gamepadHelpObjectInstance = (GameObject)Instantiate(GameHook.Instance.GamepadHelpPrefab);
+            GameObject gamepadHelpObjectInstance = Instantiate(GameHook.Instance.GamepadHelpPrefab);
 
             if (gamepadHelpObjectInstance != null)
             {
@@ -178,7 +178,7 @@ public class Selectable : MonoBehaviour
 			return null;
 		}
 
-        GameObject orientedObject = (GameObject)Instantiate(prefab);
+        GameObject orientedObject = Instantiate(prefab);
 
         orientedObject.transform.parent = transform;
         orientedObject.transform.localPosition = Vector3.zero;

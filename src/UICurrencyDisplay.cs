@@ -22,7 +22,7 @@ public class UICurrencyDisplay : MonoBehaviour
 
 		if (currency != null)
 		{
-			ShownAmount = mLastShownAmount = mLastTargetAmount = (int)(mTargetAmount = (int)currency.Amount);
+			ShownAmount = mLastShownAmount = mLastTargetAmount = mTargetAmount = (int)currency.Amount;
 			CurrencyText.text = ShownAmount.ToString();
 		}
 	}

@@ -128,7 +128,7 @@ public class UIHUDController : MonoBehaviour
 			GameObject buttonObject = GameObject.Instantiate(TowerButtonPrefab);
 
 			buttonObject.transform.parent = TowerButtonCenterAnchor;
-			buttonObject.transform.localPosition = new Vector3(((float)i - 0.5f * ((float)(count - 1)) ) * TowerButtonSpacing, 0, 0);
+			buttonObject.transform.localPosition = new Vector3((i - 0.5f * (count - 1)) * TowerButtonSpacing, 0, 0);
 
 			UITowerSelectButton select = buttonObject.GetComponent<UITowerSelectButton>();
 			select.SetTowerProto(towerProtos[i]);
@@ -273,7 +273,7 @@ public class UIHUDController : MonoBehaviour
 	{
 		yield return new WaitForSeconds (EndMapSequenceDelay);
 
-		mSpawnedMedalObject = GameObject.Instantiate (GameHook.Instance.IngameMedalAwardPrefab) as GameObject;
+		mSpawnedMedalObject = GameObject.Instantiate (GameHook.Instance.IngameMedalAwardPrefab);
 
 		if (mSpawnedMedalObject != null)
 		{

@@ -22,7 +22,7 @@ public class UIHealthDisplay : MonoBehaviour
 			return;
 		}
 
-		float currentHealth = (float)CGame.Instance.Player.StatElement.GetStat<CStatHealth> ();
+		float currentHealth = CGame.Instance.Player.StatElement.GetStat<CStatHealth> ();
 
 		if (currentHealth < mLastHealth)
 		{

@@ -39,7 +39,7 @@ public class UIProtoTowerDetails : UIProtoDetails {
 		if (progression == null || !progression.HasSeenTowerProto(proto.Name)) {
 			CUtility.TMProSetTextSafe(DisplayNameText, "Unknown");
 			DisplayNameText.color = (Color.red * 0.9f).WithAlpha(1f);
-			DisplayNameText.outlineColor = (Color32)((Color.red * 0.5f).WithAlpha(1f));
+			DisplayNameText.outlineColor = (Color.red * 0.5f).WithAlpha(1f);
 			CUtility.TMProSetTextSafe(DescriptionText, "Not yet unlocked");
 			DescriptionText.faceColor = Color.gray;
 			CUtility.TMProSetTextSafe(Level2DescriptionText, string.Empty);

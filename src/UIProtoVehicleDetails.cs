@@ -15,7 +15,7 @@ public class UIProtoVehicleDetails : UIProtoDetails {
 		CUnitProto unitProto = proto as CUnitProto;
 
 		if (unitProto == null) {
-			CLog.Error("proto is not unit proto", new object[0]);
+			CLog.Error("proto is not unit proto");
 			return;
 		}
 
@@ -23,7 +23,7 @@ public class UIProtoVehicleDetails : UIProtoDetails {
 		if (progression == null || !progression.HasSeenVehicleProto(proto.Name)) {
 			DisplayNameText.text = "Unknown";
 			DisplayNameText.color = (Color.red * 0.9f).WithAlpha(1f);
-			DisplayNameText.outlineColor = (Color32)((Color.red * 0.5f).WithAlpha(1f));
+			DisplayNameText.outlineColor = (Color.red * 0.5f).WithAlpha(1f);
 			DescriptionText.text = "???";
 			DescriptionText.faceColor = Color.gray;
 			SetVehicleValueText(string.Empty);

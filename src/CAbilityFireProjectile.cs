@@ -43,10 +43,10 @@ public class CAbilityFireProjectile : CAbility
 
     private void FireAtTarget(ISimTargetable target)
     {
-        Transform tankTransform = OwnerEntity.ObjectLink.transform;
+        Transform ownerTransform = OwnerEntity.ObjectLink.transform;
         CLaunchPointInfo lpInfo = OwnerEntity.GetCurrentLaunchPoint();
         Transform lp = lpInfo.LaunchOrigin;
-        Vector3 direction = target.GetPosition() - tankTransform.position;
+        Vector3 direction = target.GetPosition() - ownerTransform.position;
         Vector3 position = lp.position;
         Quaternion rotation = GetProto().UseLaunchRotation ? lp.rotation : Quaternion.LookRotation(direction.normalized);
         CProjectile projectile = CGame.Instance.SpawnEntity(GetProto().ProjectileName, position, rotation) as CProjectile;

@@ -28,12 +28,12 @@ public class CLootTableProto : CProtoData
 
     public CCurrency GenerateFirstCurrencyReward()
     {
-         var table = this.RewardTable.Result;
-         foreach (var ITEM in table)
+         var results = this.RewardTable.Result;
+         foreach (var item in results)
          {
-             if ((ITEM as CRDSReward) != null && (ITEM as CRDSReward).RewardProto is CRewardCurrencyProto)
+             if ((item as CRDSReward) != null && (item as CRDSReward).RewardProto is CRewardCurrencyProto)
              {
-                 return ((ITEM as CRDSReward).RewardProto as CRewardCurrencyProto).Reward;
+                 return ((item as CRDSReward).RewardProto as CRewardCurrencyProto).Reward;
              }
          }
          return null;

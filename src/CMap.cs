@@ -22,9 +22,9 @@ public class CMap : IConditionQuery
     /// <summary>
     /// Empty default handlers let these be invoked without a null check.
     /// </summary>
-    public OnMapChangeStateDelegate MapChangeStateHandler = delegate(CMap a, eMapState b) {};
+    public OnMapChangeStateDelegate MapChangeStateHandler = delegate(CMap map, eMapState previousState) {};
 
-    public OnEndlessRoundCompletedDelegate EndlessRoundCompletedHandler = delegate(CMap a) { };
+    public OnEndlessRoundCompletedDelegate EndlessRoundCompletedHandler = delegate(CMap map) { };
 
     private List<CreepSpawner> mCachedSpawners = new List<CreepSpawner>();
     private List<CreepGoal> mCachedGoals = new List<CreepGoal>();
@@ -247,7 +247,7 @@ public class CMap : IConditionQuery
     /// <summary>
     /// Static, so these are shared by every CMap instance.
     /// </summary>
-    public static OnNextWaveProtoChangedDelegate NextWaveProtoChangedHandler = delegate(String a) { };
+    public static OnNextWaveProtoChangedDelegate NextWaveProtoChangedHandler = delegate(String nextWaveProto) { };
 
     public static OnWaveStartedDelegate WaveStartedHandler = delegate() { };
 
@@ -744,15 +744,15 @@ public class CMap : IConditionQuery
             return;
         }
 
-        CCreepController ccreepController = entity.Controller as CCreepController;
-        if (ccreepController == null)
+        CCreepController creepController = entity.Controller as CCreepController;
+        if (creepController == null)
         {
             return;
         }
 
-        if (ccreepController.OriginalGoal != null)
+        if (creepController.OriginalGoal != null)
         {
-            ccreepController.OriginalGoal.OnWaveEnded();
+            creepController.OriginalGoal.OnWaveEnded();
         }
     }
 

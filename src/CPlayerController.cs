@@ -40,7 +40,7 @@ public class CPlayerController : CEntityController {
     }
 
     void UpdateWorldCursor() {
-        var pos = CameraManager.Instance.GetInputTransform(eCameraType.Primary);
+        var inputTransform = CameraManager.Instance.GetInputTransform(eCameraType.Primary);
         var laserTX = GameHook.Instance.LaserPointer.transform;
 
         if (mWorldCursorObject == null) {
@@ -50,16 +50,16 @@ public class CPlayerController : CEntityController {
 
         laserTX.gameObject.SetActive(!mPlayerControlTarget.UsingVRPower);
 
-        mCachedRay.origin = pos.position;
+        mCachedRay.origin = inputTransform.position;
         mCachedRay.direction = GetInputLookDirection();
         RaycastHit hit;
         var hitWorld = Physics.Raycast(mCachedRay, out hit, GetPlayerRaycastLength());
 
         if (mPlayerControlTarget.UsingVRPower || !hitWorld && mCurrentSelectable == null) {
-            mWorldCursorObject.transform.position = pos.position + (pos.forward * GetPlayerRaycastLength());
+            mWorldCursorObject.transform.position = inputTransform.position + (inputTransform.forward * GetPlayerRaycastLength());
             laserTX.localScale = new Vector3(laserTX.localScale.x, laserTX.localScale.y, GetPlayerRaycastLength());
         } else {
-            var targetPos = mCurrentSelectable != null ? pos.position + (pos.forward * Vector3.Distance(pos.position, mCurrentSelectableHitPos)) : hit.point;
+            var targetPos = mCurrentSelectable != null ? inputTransform.position + (inputTransform.forward * Vector3.Distance(inputTransform.position, mCurrentSelectableHitPos)) : hit.point;
             mWorldCursorObject.transform.position = targetPos;
             mWorldCursorEnergyFullParticleSystem.SetEmissionEnabled(mPlayerControlTarget.StatElement.GetStat<CStatEnergy>().GetFraction() >= 1);
             laserTX.localScale = new Vector3(laserTX.localScale.x, laserTX.localScale.y, Vector3.Distance(laserTX.position, targetPos));
@@ -136,7 +136,7 @@ public class CPlayerController : CEntityController {
         RaycastHit[] hits = Physics.SphereCastAll(mCachedRay, 0.85f, distance, layerMask);
 
         Selectable bestHit = null;
-        var bestHitDot = float.PositiveInfinity;
+        var bestHitScore = float.PositiveInfinity;
         mCurrentSelectableHitPos = Vector3.zero;
         for(int i = 0; i < hits.Length; i++) {
             var hitComponent = hits[i].collider.transform.GetComponent<Selectable>();
@@ -152,10 +152,10 @@ public class CPlayerController : CEntityController {
             var hitScore = (hitSqDist * 1f) + // 1 point for each meter of distance
                            (hitAngle * hitAngle * hitAngle * 100f); // one point for each degree offset from the center cubed, multiplied by 100
 
-            if (hitScore > bestHitDot) continue;
+            if (hitScore > bestHitScore) continue;
 
             bestHit = hitComponent;
-            bestHitDot = hitScore;
+            bestHitScore = hitScore;
             mCurrentSelectableHitPos = hits[i].point;
         }
 

@@ -47,7 +47,7 @@ public class EntityDamageStates : MonoBehaviour
 	// Update is called once per frame
 	private void Update()
 	{
-		float healthPercent = mCachedEntityLink.Entity.GetHealthFraction();
+		float healthFraction = mCachedEntityLink.Entity.GetHealthFraction();
 		for(int i = 0; i < DamageStateInfos.Length; i++)
 		{
 			CDamageStateInfo info = DamageStateInfos[i];
@@ -55,7 +55,7 @@ public class EntityDamageStates : MonoBehaviour
 			if(info.Triggered) {
 				continue;
 			}
-			if(healthPercent > info.HealthFractionThreshold) {
+			if(healthFraction > info.HealthFractionThreshold) {
 				continue;
 			}
 			

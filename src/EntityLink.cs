@@ -244,10 +244,10 @@ public class EntityLink : MonoBehaviour {
 
 	void LateUpdate()
 	{
-		bool mapIsNull = (CGame.Instance.CurrentMap != null && !CGame.Instance.CurrentMap.IsFinished);
+		bool mapInProgress = (CGame.Instance.CurrentMap != null && !CGame.Instance.CurrentMap.IsFinished);
 
 
-		if (mapIsNull && AttachTransforms.Length == 1 && AttachRopeObject != null)
+		if (mapInProgress && AttachTransforms.Length == 1 && AttachRopeObject != null)
 		{
 			if (AttachTransforms[0].childCount == 0)
 			{
@@ -269,14 +269,14 @@ public class EntityLink : MonoBehaviour {
 			return;
 		}
 
-		if (mapIsNull)
+		if (mapInProgress)
 		{
 			TieToGround();
 		}
 
 		if (Entity != null)
 		{
-			bool animComponentsEnabled = ((Entity.AttachedTo == null) && mapIsNull && (!Entity.IsStunned()));
+			bool animComponentsEnabled = ((Entity.AttachedTo == null) && mapInProgress && (!Entity.IsStunned()));
 
 			for (int i = 0; i < GroundAnimationComponents.Length; i++)
 			{
@@ -697,7 +697,7 @@ public class EntityLink : MonoBehaviour {
 			}
 
 			List<Vector3> hitPts = new List<Vector3>();
-			float maxY = 0.0f;
+			float sumY = 0.0f;
 			Vector3 avgSurfaceNormal = Vector3.zero;
 
 			for (int i = 0; i < TieToGroundTransforms.Length; i++)
@@ -706,7 +706,7 @@ public class EntityLink : MonoBehaviour {
 				{
 					return; // no ground in reach: leave the visual as it is
 				}
-				maxY += hit.point.y;
+				sumY += hit.point.y;
 				avgSurfaceNormal += hit.normal;
 				hitPts.Add(hit.point);
 				Debug.DrawLine(hit.point, hit.point + RootVisual.up * 0.2f, Color.red);

@@ -55,15 +55,15 @@ public class EntityOutliner : MonoBehaviour
 			mOutlineObject.transform.localScale = new Vector3(1.04f, 1.05f, 1.04f);
 			mOutlineObject.transform.localRotation = Quaternion.identity;
 			
-			MeshFilter mOutlineFilter = (MeshFilter)mOutlineObject.AddComponent(typeof(MeshFilter));
-			if(mOutlineFilter == null) { enabled = false; return; }
+			MeshFilter outlineFilter = (MeshFilter)mOutlineObject.AddComponent(typeof(MeshFilter));
+			if(outlineFilter == null) { enabled = false; return; }
 			
 			MeshFilter myMeshFilter = GetComponent<MeshFilter>();
 			if(myMeshFilter == null) { enabled = false; return; }
 			
 			Mesh mesh = myMeshFilter.sharedMesh;
 			if(mesh == null) { enabled = false; return; }
-			mOutlineFilter.sharedMesh = (Mesh)Instantiate(mesh);
+			outlineFilter.sharedMesh = Instantiate(mesh);
 			
 			Renderer meshRenderer = (Renderer)mOutlineObject.AddComponent(GetComponent<Renderer>().GetType());
 			meshRenderer.sharedMaterial = mSharedOutlineMaterialInstance;

@@ -14,7 +14,7 @@ public class GvrControllerProcessed : GvrController
   }
   //
   //-------------------------------------------------
-  public static OnGvrControllerEvent GvrControllerEventHandler = (eDaydreamControllerEvent, b) => { };
+  public static OnGvrControllerEvent GvrControllerEventHandler = (controllerEvent, set) => { };
 
   Vector2   mTouchDownPosition;
 

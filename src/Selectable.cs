@@ -52,11 +52,11 @@ public class Selectable : MonoBehaviour
     protected int mActivationCount;
     protected UIGamepadHelp mGamepadHelpComponent;
 
-    public OnSelectableActivated SelectableActivatedHandler = new OnSelectableActivated((Selectable a, string b) => { return false; });
+    public OnSelectableActivated SelectableActivatedHandler = new OnSelectableActivated((Selectable selectable, string command) => { return false; });
 
-    public OnSelectableClicked SelectableClickedHandler = new OnSelectableClicked((Selectable a, bool b) => { });
+    public OnSelectableClicked SelectableClickedHandler = new OnSelectableClicked((Selectable selectable, bool down) => { });
 
-    public OnSelectableHovered SelectableHoveredHandler = new OnSelectableHovered((Selectable a, bool b) => { });
+    public OnSelectableHovered SelectableHoveredHandler = new OnSelectableHovered((Selectable selectable, bool hovered) => { });
 
     private static List<Selectable> mRegisteredSelectables = new List<Selectable>();
     public static List<Selectable> RegisteredSelectables

@@ -171,17 +171,17 @@ public class UIVRPowerBombardHUD : MonoBehaviour
 			Vector3 offset = (1 - numInitialShots) * 0.5f * ShotSpacing;
 			Vector3 shift = transform.rotation * (offset + (ndx * ShotSpacing));
 
-			GameObject obj = Instantiate(ShotSocketTemplate,
-			                             ShotSocketTemplate.transform.position + shift,
-			                             ShotSocketTemplate.transform.rotation) as GameObject;
-			obj.transform.parent = transform;
-			obj.SetActive(true);
-			mShotSocketObjects.Add(obj);
+			GameObject shotUIObject = Instantiate(ShotSocketTemplate,
+			                                      ShotSocketTemplate.transform.position + shift,
+			                                      ShotSocketTemplate.transform.rotation);
+			shotUIObject.transform.parent = transform;
+			shotUIObject.SetActive(true);
+			mShotSocketObjects.Add(shotUIObject);
 
-			obj = Instantiate(ShotTemplate, ShotTemplate.transform.position + shift, ShotTemplate.transform.rotation) as GameObject;
-			obj.transform.parent = transform;
-			obj.SetActive(true);
-			mShotObjects.Add(obj);
+			shotUIObject = Instantiate(ShotTemplate, ShotTemplate.transform.position + shift, ShotTemplate.transform.rotation);
+			shotUIObject.transform.parent = transform;
+			shotUIObject.SetActive(true);
+			mShotObjects.Add(shotUIObject);
 		}
 	}
 

@@ -65,9 +65,9 @@ public class UIWaveDisplay : UIWorldButton
 
 		CEntityProto mostRecentWaveEntityProto = CGame.GameDB.GetProto<CEntityProto>(protoName);
 		VehicleTooltip.PopulateInfo(mostRecentWaveEntityProto, false);
-		bool newlySeen = mSeenEntityProtos.Contains(mostRecentWaveEntityProto);
+		bool alreadySeen = mSeenEntityProtos.Contains(mostRecentWaveEntityProto);
 		bool newlySpawned = CGame.Instance.CurrentMap.Proto.NewVehicleProtos.Contains(protoName);
-		bool showNewlySeen = newlySpawned && !newlySeen;
+		bool showNewlySeen = newlySpawned && !alreadySeen;
 		NewlySeenVehicleObject.SetActive(showNewlySeen);
 		if (showNewlySeen)
 		{

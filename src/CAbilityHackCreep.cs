@@ -65,7 +65,7 @@ public class CAbilityHackCreep : CAbility
     {
         if (reachedTarget)
         {
-            if (mHackStage == 0)
+            if (mHackStage == eHackStage.Pursuing)
             {
                 StartHacking();
             }
@@ -78,7 +78,7 @@ public class CAbilityHackCreep : CAbility
                 Cancel();
             }
         }
-        else if (mHackStage == 0 || mHackStage == eHackStage.Hacking)
+        else if (mHackStage == eHackStage.Pursuing || mHackStage == eHackStage.Hacking)
         {
             // We lost track of our target before we could get there.
             // Set course for back to whence we came.

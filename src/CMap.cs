@@ -505,26 +505,22 @@ public class CMap : IConditionQuery
         mCurrentLane = wave.RoadLane;
         mNextSpawnTime = SimTime.time + wave.SpawnDelay + additionalDelay;
 
-        IEnumerable<rds.IRDSObject> results = wave.Result;
-        using (IEnumerator<rds.IRDSObject> rdsEnumerator = results.GetEnumerator())
+        foreach (rds.IRDSObject entry in wave.Result)
         {
-            for (; rdsEnumerator.MoveNext(); )
+            CRDSEntity currEntity = entry as CRDSEntity;
+            if (currEntity == null)
             {
-                CRDSEntity currEntity = rdsEnumerator.Current as CRDSEntity;
-                if (currEntity == null)
-                {
-                    continue;
-                }
+                continue;
+            }
 
-                mRDSEntitiesToSpawn.Add(currEntity);
+            mRDSEntitiesToSpawn.Add(currEntity);
 
-                if (currEntity.ProtoName.CompareTo("VehicleAerialStandard") == 0)
-                {
-                    // Each such entry gets a random point on a ring of radius 0.7 in the XY plane.
-                    Vector2 inCircle = UnityEngine.Random.insideUnitCircle.normalized;
-                    Vector3 newOffset = new Vector3(inCircle.x, inCircle.y, 0.0f);
-                    mFormationOffsets.Add(newOffset * 0.7f);
-                }
+            if (currEntity.ProtoName.CompareTo("VehicleAerialStandard") == 0)
+            {
+                // Each such entry gets a random point on a ring of radius 0.7 in the XY plane.
+                Vector2 inCircle = UnityEngine.Random.insideUnitCircle.normalized;
+                Vector3 newOffset = new Vector3(inCircle.x, inCircle.y, 0.0f);
+                mFormationOffsets.Add(newOffset * 0.7f);
             }
         }
 

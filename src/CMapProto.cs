@@ -242,14 +242,10 @@ public class CMapProto : CProtoData
     {
         for (int i = 0; i < Waves.Count; ++i)
         {
-            IEnumerable<rds.IRDSObject> results = Waves[i].Result;
-            using (IEnumerator<rds.IRDSObject> rdsEnumerator = results.GetEnumerator())
+            foreach (rds.IRDSObject entry in Waves[i].Result)
             {
-                for (; rdsEnumerator.MoveNext(); )
-                {
-                    CRDSEntity currEntity = rdsEnumerator.Current as CRDSEntity;
-                    CGame.GameDB.PreloadProtoData<CEntityProto>(currEntity.ProtoName);
-                }
+                CRDSEntity currEntity = entry as CRDSEntity;
+                CGame.GameDB.PreloadProtoData<CEntityProto>(currEntity.ProtoName);
             }
         }
 

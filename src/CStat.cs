@@ -14,7 +14,7 @@ public abstract class CStat
     private float mValue;
     private float mBaseValue;
 
-    public OnStatCalculateMultiplierDelegate StatCalculateMultiplierHandler;//替代过往的cache mechanism。
+    public OnStatCalculateMultiplierDelegate StatCalculateMultiplierHandler; // Replaces the earlier cache mechanism.
 
     public CStat(CStatProto proto, CStatElement owner)
     {
@@ -37,7 +37,7 @@ public abstract class CStat
     {
         get
         {
-            // Delegate to calculate each of the multiplier。
+            // Delegate to calculate each of the multipliers.
             float stateMultiplier = 1.0f;
             // Subscribers multiply into stateMultiplier. For example, handlers applying 1.5 and
             // 0.5 make a stored 10 read as 7.5.

@@ -63,7 +63,7 @@ public class UIWorldButton : MonoBehaviour
                     continue;
 
                 Array.Resize(ref FaceRenderers, 1);
-                FaceRenderers.SetValue(renderers[i], 0);
+                FaceRenderers[0] = renderers[i];
                 break;
             }
         }
